@@ -1,0 +1,97 @@
+// Stand-in for System.Data.SqlClient.SqlCommand and its parameters (SQL Server can't be had
+// here): the T-SQL text is translated for SQLite, and the values are bound as SQL Server would
+// convert them.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using Microsoft.Data.Sqlite;
+
+namespace System.Data.SqlClient
+{
+    public sealed class SqlParameter
+    {
+        public string ParameterName { get; set; }
+        public object Value { get; set; }
+    }
+
+    public sealed class SqlParameterCollection
+    {
+        internal readonly List<SqlParameter> Items = new List<SqlParameter>();
+
+        public SqlParameter AddWithValue(string parameterName, object value)
+        {
+            SqlParameter parameter = new SqlParameter { ParameterName = parameterName, Value = value };
+            Items.Add(parameter);
+            return parameter;
+        }
+    }
+
+    public sealed class SqlCommand : IDisposable
+    {
+        public string CommandText { get; set; }
+        public CommandType CommandType { get; set; } = CommandType.Text;
+        public SqlConnection Connection { get; set; }
+        public SqlParameterCollection Parameters { get; } = new SqlParameterCollection();
+
+        public int ExecuteNonQuery()
+        {
+            using (SqliteCommand command = Prepare(out bool onlyDefinitions))
+            {
+                int rows = command.ExecuteNonQuery();
+                // SQL Server counts no rows for a table's definition.
+                return onlyDefinitions ? -1 : rows;
+            }
+        }
+
+        public object ExecuteScalar()
+        {
+            using (SqliteCommand command = Prepare(out _))
+            {
+                return command.ExecuteScalar();
+            }
+        }
+
+        internal SqliteCommand Prepare(out bool onlyDefinitions)
+        {
+            if (Connection == null || Connection.State != ConnectionState.Open)
+            {
+                throw new InvalidOperationException("ExecuteNonQuery requires an open and available Connection.");
+            }
+            Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            foreach (SqlParameter parameter in Parameters.Items)
+            {
+                string name = parameter.ParameterName.StartsWith("@") ? parameter.ParameterName : "@" + parameter.ParameterName;
+                if (parameter.Value == null)
+                {
+                    throw new InvalidOperationException("The parameterized query expects the parameter '" + name + "', which was not supplied.");
+                }
+                values[name] = Bind(parameter.Value);
+            }
+            SqliteCommand command = Connection.Inner.CreateCommand();
+            command.CommandText = TSqlTranslator.Translate(CommandText, values, out List<string> used, out onlyDefinitions);
+            foreach (string name in used)
+            {
+                command.Parameters.AddWithValue(name, values[name]);
+            }
+            return command;
+        }
+
+        // Values as SQL Server stores them: dates as sortable text, decimals as numbers.
+        private static object Bind(object value)
+        {
+            switch (value)
+            {
+                case DBNull _: return DBNull.Value;
+                case DateTime d: return d.ToString(d.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                case TimeSpan t: return t.ToString("hh\\:mm\\:ss", CultureInfo.InvariantCulture);
+                case decimal m: return (double)m;
+                case float f: return (double)f;
+                case bool b: return b ? 1 : 0;
+                default: return value;
+            }
+        }
+
+        public void Dispose() { }
+    }
+}
