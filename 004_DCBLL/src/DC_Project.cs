@@ -39,8 +39,8 @@ namespace DC.BLL
                 trinfo.strException = dsinfo.strException;
                 return trinfo;
             }
-            // The limit is a row count of over 100 before the insert. The column search below only
-            // tries A0 to A49, so from 50 questions on no free name is found.
+            // The limit is a row count of over 100 before the insert. The column search below
+            // tries dc_list's answer columns A0 to A103.
             if (dsinfo.ds.Tables[0].Rows.Count > 100)
             {
                 trinfo.strException = "已达最大数量，不能再添加。";
@@ -55,9 +55,9 @@ namespace DC.BLL
                 }
                 // The lowest unused name is taken, so a name freed by a deletion is reused. For
                 // example, if A0 and A2 exist, the new column is A1.
-                for (int i = 0; i < 50; i++)
+                for (int i = 0; i < 104; i++)
                 {
-                    // If every name from A0 to A49 is taken, strColumnname stays empty and is
+                    // If every name from A0 to A103 is taken, strColumnname stays empty and is
                     // passed to insProject as is.
                     if (!sqlcolumname.Contains("A" + i.ToString()))
                     {
