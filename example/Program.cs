@@ -41,5 +41,17 @@ class Program
         {
             Console.WriteLine("CG item: " + row["project"] + " x" + row["number"] + " = " + row["total"]);
         }
+
+        // DC: its tables, then a questionnaire with one question, answered by 张三.
+        new DC.BLL.DC_Install().createTable_DC();
+        DateTime start = new DateTime(2024, 3, 1), end = new DateTime(2024, 3, 31);
+        new DC.BLL.DC_Title().Addtitle("满意度调查", "", start, end, "内部");
+        string dcid = new DC.BLL.DC_Title().selectTitle("满意度调查", start, end).ds.Tables[0].Rows[0]["id"].ToString();
+        new DC.BLL.DC_Project().insProject(dcid, "对食堂是否满意", "是", "否", "单选", "满意|不满意", "", 1);
+        new DC.BLL.DC_List().insList(dcid, "001", "张三", new[] { "A0" }, new[] { "满意" });
+        foreach (DataRow row in new DC.BLL.DC_List().selectList_staff1(dcid, "001").ds.Tables[0].Rows)
+        {
+            Console.WriteLine("DC answer: " + row[0] + " = " + row[1]);
+        }
     }
 }
