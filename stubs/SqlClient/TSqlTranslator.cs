@@ -84,7 +84,7 @@ namespace System.Data.SqlClient
                 Node body = nodes.First(n => n.Kind == Kind.Group);
                 body.Items = Table(body.Items);
             }
-            if (words[0].Is("ALTER") && words.Count > 3 && words[1].Is("TABLE") && words[3].Is("ADD") && !words[4].Is("COLUMN") && !words[4].Is("CONSTRAINT"))
+            if (words[0].Is("ALTER") && words.Count > 4 && words[1].Is("TABLE") && words[3].Is("ADD") && !words[4].Is("COLUMN") && !words[4].Is("CONSTRAINT"))
             {
                 int add = nodes.IndexOf(words[3]);
                 List<Node> column = Column(nodes.Skip(add + 1).ToList(), false);
