@@ -713,10 +713,9 @@ namespace GZ.BLL
             }
 
             byte[] key = configstringDAO.Decryppassting();
-            if (ds.Tables[0].Rows.Count > 0)
+            for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
-                // Only column 3 of the first row is decrypted.
-                ds.Tables[0].Rows[0][3] = configstringDAO.DecryDatasting(ds.Tables[0].Rows[0][3].ToString(), key);
+                ds.Tables[0].Rows[i][2] = configstringDAO.DecryDatasting(ds.Tables[0].Rows[i][2].ToString(), key);
             }
             // dsinfo now holds the last staff lookup, so its DataSet is replaced with the enriched
             // table.
