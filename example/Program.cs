@@ -41,5 +41,17 @@ class Program
         {
             Console.WriteLine("CG item: " + row["project"] + " x" + row["number"] + " = " + row["total"]);
         }
+
+        // GZ: its tables, then the sample projects, the office's items and two wage rows for today.
+        GZ.BLL.GZ_Install gz = new GZ.BLL.GZ_Install();
+        Console.WriteLine("GZ install: " + (gz.createTable_GZ().strException ?? "done") + ", example: " + (gz.insexample().strException ?? "done"));
+        string today = DateTime.Now.ToString("yyyy-MM-dd");
+        foreach (DataRow row in new GZ.BLL.GZ_Wage().selectWage("工资", "", "办公室", today, today).ds.Tables[0].Rows)
+        {
+            if (row["姓名"].ToString() != "")
+            {
+                Console.WriteLine("GZ wage: " + row["姓名"] + " 应发工资 " + row["应发工资"] + ", 实发工资 " + row["实发工资"]);
+            }
+        }
     }
 }
