@@ -648,7 +648,9 @@ namespace CG.DAL_SQL
             cmd.CommandText = @"CREATE TABLE [cg_pmcheck] (
                     [id] [int] IDENTITY(1,1) NOT NULL,
 	                [appiouid] [nvarchar](50) NULL,
+	                [checkappid] [nvarchar](50) NULL,
 	                [conname] [nvarchar](50) NULL,
+	                [contents] [text] NULL,
 	                [attachment] [nvarchar](200) NULL,
                     [finalprice] [float] NULL,
 	                [checkdate] [datetime] NULL,

@@ -82,11 +82,8 @@ namespace CG.DAL_SQL
             {
                 SqlCommand mycom = myconnect.CreateCommand();
                 mycom.CommandType = CommandType.Text;
-                // Unlike the planned-only insert, this statement writes no department or funds
-                // column, so rows added here are missed by any query that filters on those
-                // columns.
-                mycom.CommandText = "INSERT INTO cg_pay (conid,conname,payorder,planmoney,plancumulativescale,planpaydate,money,cumulativescale,payeddate,managerid,managername,managerdate,state,paynote)"
-                + "VALUES (@conid,@conname,@payorder,@planmoney,@plancumulativescale,@planpaydate,@money,@cumulativescale,@payeddate,@managerid,@managername,@managerdate,@state,@paynote)";
+                mycom.CommandText = "INSERT INTO cg_pay (conid,conname,payorder,planmoney,plancumulativescale,planpaydate,money,cumulativescale,payeddate,managerid,managername,managerdate,state,paynote,department,funds)"
+                + "VALUES (@conid,@conname,@payorder,@planmoney,@plancumulativescale,@planpaydate,@money,@cumulativescale,@payeddate,@managerid,@managername,@managerdate,@state,@paynote,@department,@funds)";
                 mycom.Parameters.AddWithValue("@conid", strConid);
                 mycom.Parameters.AddWithValue("@conname", strConname);
                 mycom.Parameters.AddWithValue("@payorder",payorder);
@@ -105,6 +102,8 @@ namespace CG.DAL_SQL
 
                 mycom.Parameters.AddWithValue("@state", strState);
                 mycom.Parameters.AddWithValue("@paynote", strPayNote);
+                mycom.Parameters.AddWithValue("@department", strDepartment);
+                mycom.Parameters.AddWithValue("@funds", funds);
                 try
                 {
                     if (myconnect.State == ConnectionState.Closed)
@@ -124,9 +123,6 @@ namespace CG.DAL_SQL
         }
         #endregion
         #region 更新支付状态
-        /// <summary>
-        /// Matches on payid, while the other updates and deletes match on id.
-        /// </summary>
         public transitinfo updatepay(string strPayid,string strState,string strPaydate)
         {
             trinfo = new transitinfo();
@@ -134,7 +130,7 @@ namespace CG.DAL_SQL
             {
                 SqlCommand mycom = myconnect.CreateCommand();
                 mycom.CommandType = CommandType.Text;
-                mycom.CommandText = "UPDATE cg_pay SET state=@state,payeddate=@payeddate where payid=@payid";
+                mycom.CommandText = "UPDATE cg_pay SET state=@state,payeddate=@payeddate where id=@payid";
                 mycom.Parameters.AddWithValue("@payid", strPayid);
                 mycom.Parameters.AddWithValue("@state", strState);
                 // The paid date arrives as a string and is sent as text, so SQL Server must be
@@ -462,7 +458,7 @@ namespace CG.DAL_SQL
 
                 // The filter cg_quota.money<0 drops the rows that the left join kept with no
                 // quota, so only payments that have a negative quota amount are returned.
-                mycom.CommandText = "select cg_pay.*,0- cg_quota.money as quotamoney from [cg_pay] left join cg_quota ON cg_pay.id=cg_quota.payid  where cg_pay.planpaydate>=@planpaydate AND  cg_pay.planpaydate<=@planpaydate1  " + state + " " + strDepartment + " " + funds + " AND cg_quota.money<0 order by cg_pay.planpaydate";
+                mycom.CommandText = "select cg_pay.*,0- cg_quota.money as quotamoney from [cg_pay] left join cg_quota ON cg_pay.id=cg_quota.payid  where cg_pay.planpaydate>=@planpaydate AND  cg_pay.planpaydate<@planpaydate1  " + state + " " + strDepartment + " " + funds + " AND cg_quota.money<0 order by cg_pay.planpaydate";
                 mycom.Parameters.AddWithValue("@planpaydate", planpaydate);
                 mycom.Parameters.AddWithValue("@planpaydate1", planpaydate1.AddDays(1));
                 mycom.Parameters.AddWithValue("@state", strStateValue ?? "");
@@ -602,7 +598,7 @@ namespace CG.DAL_SQL
             }
             else
             {
-                strCategories = " AND categories=@categories";
+                strCategories = " AND funds=@categories";
             }
             // The codes "0", "1" and "2" map to fixed state sets; any other value is matched as a
             // literal state.

@@ -212,7 +212,7 @@ namespace CG.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.Text;
-                cmd.CommandText = @"INSERT INTO cg_pmcheck (checkappid,conid,conname,managerid,managername,managerdate,state)
+                cmd.CommandText = @"INSERT INTO cg_pmcheck (checkappid,appiouid,conname,managerid,managername,managerdate,state)
                         VALUES (@checkappid,@conid,@conname,@managerid,@managername,@managerdate,@state)";
                 cmd.Parameters.AddWithValue("@checkappid", strCheckappid);
                 cmd.Parameters.AddWithValue("@conid", strConid);
