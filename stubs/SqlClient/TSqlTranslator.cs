@@ -235,6 +235,12 @@ namespace System.Data.SqlClient
                     result.Add(call);
                     i = nodes.IndexOf(next, i);
                 }
+                else if (node.Kind == Kind.Text && DateTime.TryParseExact(Unquote(node.Value), CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns('G'), CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date))
+                {
+                    // A date in the culture's general form, as DateTime.ToString() writes it, is
+                    // read by SQL Server as that date; here it is spelled as dates are stored.
+                    result.Add(new Node(Kind.Text, "'" + date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'"));
+                }
                 else if (node.Kind == Kind.Symbol && node.Value == "+" && (IsText(Previous(result, result.Count), values) || IsText(next, values)))
                 {
                     result.Add(new Node(Kind.Symbol, "||"));
