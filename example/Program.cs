@@ -25,7 +25,8 @@ class Program
         Run("INSERT INTO ls_department(department) VALUES ('办公室'),('财务处')");
         Run("INSERT INTO ls_staff([人员编号],[姓名],[所属机构],[电话]) VALUES ('001','张三','办公室','13800000001'),('002','李四','财务处','13800000002')");
 
-        // CG: its tables, then a purchase application with two items.
+        // CG: its tables and the two it uses but does not install (cg_tables.sql), then a purchase
+        // application with two items.
         CG.DAL_SQL.cg_install cg = new CG.DAL_SQL.cg_install();
         foreach (var create in typeof(CG.DAL_SQL.cg_install).GetMethods())
         {
@@ -34,6 +35,7 @@ class Program
                 create.Invoke(cg, null);
             }
         }
+        Run(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cg_tables.sql")));
         new CG.DAL_SQL.cg_applicationDAO().insapplication("001", "张三", "办公室", "打印机采购", "", "cg-1");
         new CG.DAL_SQL.cg_applistDAO().insapplist("cg-1", "打印机", 2, 1500, "台", 3000, "办公室");
         new CG.DAL_SQL.cg_applistDAO().insapplist("cg-1", "硒鼓", 4, 200, "个", 800, "办公室");
