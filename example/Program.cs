@@ -41,5 +41,9 @@ class Program
         {
             Console.WriteLine("CG item: " + row["project"] + " x" + row["number"] + " = " + row["total"]);
         }
+
+        // KH: its tables and sample (items weighted for 办公室, levels, last month's period).
+        KH.BLL.KH_Install kh = new KH.BLL.KH_Install();
+        Console.WriteLine("KH install: " + (kh.createTable_KH().strException ?? "ok") + ", sample: " + (kh.insexample().strException ?? "ok"));
     }
 }

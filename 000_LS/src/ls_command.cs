@@ -10,7 +10,7 @@ namespace LS.DAL_SQL
     /// The core's one way to the database: its own connection from "lsstring", values as
     /// parameters, a failure logged through ls_exception and returned in strException.
     /// </summary>
-    internal static class ls_command
+    public static class ls_command
     {
         private static SqlConnection Connect()
         {
