@@ -45,5 +45,14 @@ class Program
         // KH: its tables and sample (items weighted for 办公室, levels, last month's period).
         KH.BLL.KH_Install kh = new KH.BLL.KH_Install();
         Console.WriteLine("KH install: " + (kh.createTable_KH().strException ?? "ok") + ", sample: " + (kh.insexample().strException ?? "ok"));
+        // Last month scored: 办公室's department score for 张三 and one colleague's, then locked.
+        int period = int.Parse(DateTime.Now.AddMonths(-1).ToString("yyyyMM"));
+        string[] items = { "A1", "A2", "A3", "A4" };
+        KH.BLL.KH_Evaluation evaluation = new KH.BLL.KH_Evaluation();
+        evaluation.Addlevaluation(items, new double[] { 80, 90, 70, 85 }, "001", period.ToString(), "1", "84", "良好");
+        evaluation.Addlevaluation(items, new double[] { 4, 5, 4, 3 }, "001", period.ToString(), "002", "0", "");
+        evaluation.lockevaluationdate(period, "锁");
+        DataRow final = evaluation.selectEvaluation_staff("001", period, period, "0").ds.Tables[0].Rows[0];
+        Console.WriteLine("KH " + period + " locked: " + final["姓名"] + " " + final["考核得分"] + " " + final["考核等第"]);
     }
 }

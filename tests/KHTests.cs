@@ -8,12 +8,17 @@ namespace Tests
 {
     /// <summary>
     /// KH evaluations, part 1: install, sample, settings, periods, items and weights, levels,
-    /// summaries. Each test starts from departments 办公室 and 财务处, three staff and a fresh
-    /// install.
+    /// summaries. Each test starts from departments 办公室 and 财务处, staff 001, 002, 004 in
+    /// 办公室 and 003 in 财务处, and a fresh install.
     /// </summary>
     public class KHTests
     {
         public KHTests()
+        {
+            Install();
+        }
+
+        internal static void Install()
         {
             Db.Ready();
             Db.Clear("ls_department");
@@ -23,6 +28,7 @@ namespace Tests
             Db.Staff("001", "张三", "办公室");
             Db.Staff("002", "李四", "办公室");
             Db.Staff("003", "王五", "财务处");
+            Db.Staff("004", "赵六", "办公室");
             Assert.Null(new KH_Install().createTable_KH().strException);
         }
 

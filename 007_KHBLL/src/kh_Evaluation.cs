@@ -242,13 +242,12 @@ namespace KH.BLL
                     dsinfo.strException = trinfo.strException;
                     return dsinfo;
                 }
-                // Saved rows are deleted, and i is stepped back only when the DataRow is actually
-                // removed from the collection. What is left in ds is the rows that were not saved,
-                // and dsrowscount is the number saved.
+                // Saved rows are removed from the collection, so i is stepped back. What is left
+                // in ds is the rows that were not saved, and dsrowscount is the number saved.
                 if (trinfo.rowsnum > 0)
                 {
                     num++;
-                    ds.Tables[0].Rows[i].Delete();
+                    ds.Tables[0].Rows.RemoveAt(i);
                     i--;
                 }
             }
@@ -438,7 +437,7 @@ namespace KH.BLL
                                     // Blends with ratio r: db = db * (1 - r/100) + level1 * r/100.
                                     // With r = 50, a value of 90 and a level "1" score of 80, the
                                     // result is 85.
-                                    db[m] = db[m] * (double)(1 - Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100.0) + (double)Convert.ToInt32(dt2.Rows[0][arr[m]].ToString()) * (double)Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100;
+                                    db[m] = db[m] * (double)(1 - Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100.0) + Convert.ToDouble(dt2.Rows[0][arr[m]].ToString()) * (double)Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100;
                                 }
 
                                 d5 = 0;
@@ -490,9 +489,7 @@ namespace KH.BLL
                                 }
                                 for (int p = 0; p < db.Count(); p++)
                                 {
-                                    // Unlike the branch with both levels, this average is not
-                                    // multiplied by 20, so it stays on the raw scale.
-                                    db[p] = Math.Round(db[p] / dt3.Rows.Count, 2);
+                                    db[p] = Math.Round(db[p] / dt3.Rows.Count, 2) * 20;
                                 }
 
                                 double d5 = 0;
@@ -637,6 +634,7 @@ namespace KH.BLL
         /// <param name="strLeveler">考核层级</param>
         public LS.Model.transitinfo Addlevaluation(string[] arrProject, double[] arrDetail, string strZhengjian, string strDate, string strLeveler, string strSum, string strLevel)
         {
+            trinfo = new LS.Model.transitinfo();
             dsinfo = evaluationDAO.selectEvaluation_leveler(strZhengjian, strDate, strLeveler);
             if (dsinfo.strException != null)
             {
