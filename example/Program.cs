@@ -41,5 +41,11 @@ class Program
         {
             Console.WriteLine("CG item: " + row["project"] + " x" + row["number"] + " = " + row["total"]);
         }
+
+        // KQ: its tables and settings row, then network attendance switched on.
+        Console.WriteLine("KQ install: " + (new KQ.BLL.KQ_Install().createTable_KQ().strException ?? "ok"));
+        KQ.BLL.KQ_System kq = new KQ.BLL.KQ_System();
+        kq.upNetatt("T");
+        Console.WriteLine("KQ items: " + new KQ.BLL.KQ_ProjectB().selectFieldList().ds.Tables[0].Rows.Count);
     }
 }
