@@ -42,10 +42,25 @@ class Program
             Console.WriteLine("CG item: " + row["project"] + " x" + row["number"] + " = " + row["total"]);
         }
 
-        // KQ: its tables and settings row, then network attendance switched on.
+        // KQ: its tables and settings row, network attendance switched on with one shift, the
+        // office's IP range and yesterday as rest day, then the logins since the last update (two
+        // days ago) turned into clock records and daily sheet rows.
         Console.WriteLine("KQ install: " + (new KQ.BLL.KQ_Install().createTable_KQ().strException ?? "ok"));
         KQ.BLL.KQ_System kq = new KQ.BLL.KQ_System();
         kq.upNetatt("T");
-        Console.WriteLine("KQ items: " + new KQ.BLL.KQ_ProjectB().selectFieldList().ds.Tables[0].Rows.Count);
+        kq.insattregulation("全天", "08:30", "17:30", "07:00", "20:00", 30, 30, 1m);
+        kq.insIP("192.168.1.1", "192.168.1.254");
+        kq.upRest(DateTime.Today.AddDays(-1).DayOfWeek.ToString());
+        string from = DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"), today = DateTime.Today.ToString("yyyy-MM-dd");
+        Run("INSERT INTO ls_stafflog([人员编号],[姓名],[所属机构],[登录时间],[登录IP]) VALUES ('001','张三','办公室','" + from + " 08:40:00','192.168.1.20'),('001','张三','办公室','" + from + " 17:35:00','192.168.1.20')");
+        new KQ.DAL_SQL.kq_infoDAO().upDate(from);
+        Console.WriteLine("KQ generation: " + (new KQ.BLL.KQ_Attendancedetails().upData().strException ?? "ok"));
+        foreach (DataRow row in new KQ.BLL.KQ_Attendancelist().selectAttendance("", "所有", from, today).ds.Tables[0].Rows)
+        {
+            if (row["摘要"].ToString() != "")
+            {
+                Console.WriteLine("KQ " + row["起始日期"] + " " + row["姓名"] + ": " + row["摘要"] + ", present " + row["实到天数"] + ", absent " + row["未到天数"] + ", late " + row["迟到次数"]);
+            }
+        }
     }
 }
