@@ -36,101 +36,58 @@ namespace KQ.DAL_SQL
             return comm;
         }
 
-        //查询，strException为null成功，否则异常
-        private datasetinfo selectlist(string strSql, string strStaff, string strDepartment, DateTime DateStar, DateTime DateEnd)
+        //人员、机构、时间范围的参数
+        private static object[] values(string strStaff, string strDepartment, DateTime DateStar, DateTime DateEnd)
         {
-            dsinfo = new datasetinfo();
-            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlDataAdapter sda = new SqlDataAdapter();
-                sda.SelectCommand = command(conn, strSql, strStaff, strDepartment, DateStar, DateEnd);
-                DataSet ds = new DataSet();
-                try
-                {
-                    sda.Fill(ds);
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_attendancedetailsDAO.cs selectAttendancedetails", ex.Message);
-                    dsinfo.strException = "查询考勤明细异常。";
-                    return dsinfo;
-                }
-                dsinfo.ds = ds;
-            }
-            return dsinfo;
+            return new object[] { "@staff", strStaff ?? "", "@dept", strDepartment ?? "", "@datestar", DateStar, "@dateend", DateEnd };
         }
 
-        //记录数rowscount或删除的行数rowsnum，strException为null成功，否则异常
-        private transitinfo execute(string strPlace, bool bCount, string strSql, string strStaff, DateTime DateStar, DateTime DateEnd, string strDepartment = "", int nid = 0)
-        {
-            trinfo = new transitinfo();
-            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand comm = command(conn, strSql, strStaff, strDepartment, DateStar, DateEnd);
-                comm.Parameters.AddWithValue("@id", nid);
-                try
-                {
-                    if (conn.State == ConnectionState.Closed)
-                    {
-                        conn.Open();
-                    }
-                    if (bCount)
-                    {
-                        trinfo.rowscount = Convert.ToInt32(comm.ExecuteScalar());
-                    }
-                    else
-                    {
-                        trinfo.rowsnum = comm.ExecuteNonQuery();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_attendancedetailsDAO.cs " + strPlace, ex.Message);
-                    trinfo.strException = bCount ? "查询数据异常。" : "删除数据异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
-        }
-
+        //删除一条记录
         public transitinfo delData(int nid)
         {
-            return execute("delData", false, "DELETE kq_attendancedetails WHERE id=@id", "", DateTime.MinValue, DateTime.MinValue, "", nid);
+            return ls_command.Execute("kq_attendancedetailsDAO.cs delData", "删除数据异常。", false,
+                "DELETE kq_attendancedetails WHERE id=@id", "@id", nid);
         }
 
         //删除将重新生成的时间范围（不含截止时间）内的记录
         public transitinfo delData(DateTime DateStar, DateTime DateEnd)
         {
-            return execute("delData", false, "DELETE kq_attendancedetails WHERE attendancedetails>=@datestar AND attendancedetails<@dateend", "", DateStar, DateEnd);
+            return ls_command.Execute("kq_attendancedetailsDAO.cs delData", "删除数据异常。", false,
+                "DELETE kq_attendancedetails WHERE attendancedetails>=@datestar AND attendancedetails<@dateend", values("", "", DateStar, DateEnd));
         }
 
+        //记录数：rowscount
         public transitinfo selectconn(string strStaff, string strDepartment, DateTime DateStar, DateTime DateEnd)
         {
-            return execute("selectconn", true, "select count(*) from kq_attendancedetails where " + strWhere(strDepartment), strStaff, DateStar, DateEnd, strDepartment);
+            return ls_command.Execute("kq_attendancedetailsDAO.cs selectconn", "查询数据异常。", true,
+                "select count(*) from kq_attendancedetails where " + strWhere(strDepartment), values(strStaff, strDepartment, DateStar, DateEnd));
         }
 
         //分页查询
         public datasetinfo selectAttendancedetails(int nStar, int Record_Per_Page, string strStaff, string strDepartment, DateTime DateStar, DateTime DateEnd)
         {
-            return selectlist("select TOP " + Record_Per_Page.ToString() + " * from kq_attendancedetails where " + strWhere(strDepartment) + " AND (id not in (select TOP " + nStar.ToString() + " id from kq_attendancedetails where " + strWhere(strDepartment) + " Order by id desc)) order by id desc",
-                strStaff, strDepartment, DateStar, DateEnd);
+            return ls_command.Query("kq_attendancedetailsDAO.cs selectAttendancedetails", "查询考勤明细异常。",
+                "select TOP " + Record_Per_Page.ToString() + " * from kq_attendancedetails where " + strWhere(strDepartment) + " AND (id not in (select TOP " + nStar.ToString() + " id from kq_attendancedetails where " + strWhere(strDepartment) + " Order by id desc)) order by id desc",
+                values(strStaff, strDepartment, DateStar, DateEnd));
         }
 
         //导出
         public datasetinfo selectAttendancedetails(string strStaff, string strDepartment, DateTime DateStar, DateTime DateEnd)
         {
-            return selectlist("select staffid,staffname,department,attendancedetails,remarks,A1,A2,A3 from kq_attendancedetails where " + strWhere(strDepartment) + " order by attendancedetails,id",
-                strStaff, strDepartment, DateStar, DateEnd);
+            return ls_command.Query("kq_attendancedetailsDAO.cs selectAttendancedetails", "查询考勤明细异常。",
+                "select staffid,staffname,department,attendancedetails,remarks,A1,A2,A3 from kq_attendancedetails where " + strWhere(strDepartment) + " order by attendancedetails,id",
+                values(strStaff, strDepartment, DateStar, DateEnd));
         }
 
         //某人时间范围内的刷卡记录，按时间先后排列
         public datasetinfo selectAttendancedetails(string strStaffid, DateTime DateStar, DateTime DateEnd)
         {
-            return selectlist("select * from kq_attendancedetails where staffid=@staff AND attendancedetails>=@datestar AND attendancedetails<=@dateend order by attendancedetails,id",
-                strStaffid, "", DateStar, DateEnd);
+            return ls_command.Query("kq_attendancedetailsDAO.cs selectAttendancedetails", "查询考勤明细异常。",
+                "select * from kq_attendancedetails where staffid=@staff AND attendancedetails>=@datestar AND attendancedetails<=@dateend order by attendancedetails,id",
+                values(strStaffid, "", DateStar, DateEnd));
         }
 
-        //某人此刷卡时间的记录数
+        //某人此刷卡时间的记录数：rowscount
         public transitinfo selectAttendancedetails(string strStaffid, string strRecord)
         {
             DateTime DateRecord;
@@ -141,7 +98,8 @@ namespace KQ.DAL_SQL
                 trinfo.strException = "考勤记录格式有误。";
                 return trinfo;
             }
-            return execute("selectAttendancedetails", true, "select count(*) from kq_attendancedetails where staffid=@staff AND attendancedetails=@datestar", strStaffid, DateRecord, DateRecord);
+            return ls_command.Execute("kq_attendancedetailsDAO.cs selectAttendancedetails", "查询数据异常。", true,
+                "select count(*) from kq_attendancedetails where staffid=@staff AND attendancedetails=@datestar", values(strStaffid, "", DateRecord, DateRecord));
         }
 
         #region 上传EXCEL考勤明细入库

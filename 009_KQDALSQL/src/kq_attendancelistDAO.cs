@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.Configuration;
@@ -18,7 +17,6 @@ namespace KQ.DAL_SQL
     {
         kq_projectB_DAO projectB_DAO = new kq_projectB_DAO();
         datasetinfo dsinfo = new datasetinfo();
-        transitinfo trinfo = new transitinfo();
         ls_exception exlog = new ls_exception();
         ls_configstring configstringDAO = new ls_configstring();
 
@@ -60,6 +58,12 @@ namespace KQ.DAL_SQL
             return comm;
         }
 
+        //人员、机构、日期范围的参数，value为@num及@check的值
+        private static object[] values(string strStaff, string strDepartment, int nDateStar, int nDateEnd, object value)
+        {
+            return new object[] { "@staff", strStaff ?? "", "@dept", strDepartment ?? "", "@datestar", nDateStar, "@dateend", nDateEnd, "@num", value, "@check", value };
+        }
+
         #region 按统计项目查询
         /// <summary>
         /// 查询固定列及每个统计项目（strItem为项目的表达式），value为@num或@check的值，strException为null成功，否则异常
@@ -80,27 +84,8 @@ namespace KQ.DAL_SQL
             {
                 arrColumns.Add(string.Format(strItem, QuoteColumn(dr["字段名称"].ToString())));
             }
-            dsinfo = new datasetinfo();
-            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlDataAdapter sda = new SqlDataAdapter();
-                sda.SelectCommand = command(conn, "select " + strTop + string.Join(",", arrColumns) + " from kq_attendancelist where " + strWhere + strOrder, strStaff, strDepartment, nDateStar, nDateEnd);
-                sda.SelectCommand.Parameters.AddWithValue("@num", value);
-                sda.SelectCommand.Parameters.AddWithValue("@check", value);
-                DataSet ds = new DataSet();
-                try
-                {
-                    sda.Fill(ds);
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_attendancelistDAO.cs " + strPlace, ex.Message);
-                    dsinfo.strException = "查询考勤统计异常。";
-                    return dsinfo;
-                }
-                dsinfo.ds = ds;
-            }
-            return dsinfo;
+            return ls_command.Query("kq_attendancelistDAO.cs " + strPlace, "查询考勤统计异常。",
+                "select " + strTop + string.Join(",", arrColumns) + " from kq_attendancelist where " + strWhere + strOrder, values(strStaff, strDepartment, nDateStar, nDateEnd, value));
         }
 
         //某人的考勤统计，新的在前
@@ -171,138 +156,98 @@ namespace KQ.DAL_SQL
         #endregion 按统计项目查询
 
         #region 记录数
-        private transitinfo selectcount(string strPlace, string strWhere, string strStaff, string strDepartment, int nDateStar, int nDateEnd, string strCheck)
-        {
-            trinfo = new transitinfo();
-            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand comm = command(conn, "select count(*) from kq_attendancelist where " + strWhere, strStaff, strDepartment, nDateStar, nDateEnd);
-                comm.Parameters.AddWithValue("@check", strCheck ?? "");
-                try
-                {
-                    if (conn.State == ConnectionState.Closed)
-                    {
-                        conn.Open();
-                    }
-                    trinfo.rowscount = Convert.ToInt32(comm.ExecuteScalar());
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_attendancelistDAO.cs " + strPlace, ex.Message);
-                    trinfo.strException = "查询数据异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
-        }
-
+        //记录数：rowscount
         public transitinfo selectconn(string strStaff, string strDepartment, int nDateStar, int nDateEnd)
         {
-            return selectcount("selectconn", strWhere(strDepartment), strStaff, strDepartment, nDateStar, nDateEnd, "");
+            return ls_command.Execute("kq_attendancelistDAO.cs selectconn", "查询数据异常。", true,
+                "select count(*) from kq_attendancelist where " + strWhere(strDepartment), values(strStaff, strDepartment, nDateStar, nDateEnd, ""));
         }
 
+        //此摘要的记录数：rowscount
         public transitinfo selectconn(string strStaff, string strDepartment, int nDateStar, int nDateEnd, string strCheck)
         {
-            return selectcount("selectconn", strWhere(strDepartment) + " AND [摘要]=@check", strStaff, strDepartment, nDateStar, nDateEnd, strCheck);
+            return ls_command.Execute("kq_attendancelistDAO.cs selectconn", "查询数据异常。", true,
+                "select count(*) from kq_attendancelist where " + strWhere(strDepartment) + " AND [摘要]=@check", values(strStaff, strDepartment, nDateStar, nDateEnd, strCheck ?? ""));
         }
 
-        //某人在此日期范围内的统计记录数
+        //某人在此日期范围内的统计记录数：rowscount
         public transitinfo selectAttendanceList(string strStaffid, int nDateStar, int nDateEnd)
         {
-            return selectcount("selectAttendanceList", strWhereStaff, strStaffid, "", nDateStar, nDateEnd, "");
+            return ls_command.Execute("kq_attendancelistDAO.cs selectAttendanceList", "查询数据异常。", true,
+                "select count(*) from kq_attendancelist where " + strWhereStaff, values(strStaffid, "", nDateStar, nDateEnd, ""));
         }
         #endregion 记录数
 
         #region 修改
-        /// <summary>
-        /// 执行一条语句，values为参数名、值，strException为null成功，否则异常
-        /// </summary>
-        private transitinfo execute(string strPlace, string strFail, string strSql, params object[] values)
-        {
-            trinfo = new transitinfo();
-            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand comm = conn.CreateCommand();
-                comm.CommandType = CommandType.Text;
-                comm.CommandText = strSql;
-                for (int i = 0; i + 1 < values.Length; i += 2)
-                {
-                    comm.Parameters.AddWithValue((string)values[i], values[i + 1]);
-                }
-                try
-                {
-                    if (conn.State == ConnectionState.Closed)
-                    {
-                        conn.Open();
-                    }
-                    trinfo.rowsnum = comm.ExecuteNonQuery();
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_attendancelistDAO.cs " + strPlace, ex.Message);
-                    trinfo.strException = strFail;
-                    return trinfo;
-                }
-            }
-            return trinfo;
-        }
-
         //增加统计项目列，strField为已带方括号的列定义
         public transitinfo insproject(string strField)
         {
-            return execute("insproject", "插入项目异常。", "alter table kq_attendancelist add " + strField);
+            return ls_command.Execute("kq_attendancelistDAO.cs insproject", "插入项目异常。", false,
+                "alter table kq_attendancelist add " + strField);
         }
 
         //新增项目列在已有记录中为0
         public transitinfo editAdddefault(string strField)
         {
-            return execute("editAdddefault", "填充数据异常。", "update kq_attendancelist set " + QuoteColumn(strField) + "=0");
+            return ls_command.Execute("kq_attendancelistDAO.cs editAdddefault", "填充数据异常。", false,
+                "update kq_attendancelist set " + QuoteColumn(strField) + "=0");
         }
 
+        //删除统计项目列
         public transitinfo delproject(string strField)
         {
-            return execute("delproject", "删除项目异常。", "alter table kq_attendancelist drop column " + QuoteColumn(strField));
+            return ls_command.Execute("kq_attendancelistDAO.cs delproject", "删除项目异常。", false,
+                "alter table kq_attendancelist drop column " + QuoteColumn(strField));
         }
 
+        //统计项目列改名
         public transitinfo updateproject(string strOldField, string strNewField)
         {
-            return execute("updateproject", "修改项目异常。", "EXEC sp_rename @old, @new, 'COLUMN'", "@old", "kq_attendancelist." + QuoteColumn(strOldField), "@new", strNewField ?? "");
+            return ls_command.Execute("kq_attendancelistDAO.cs updateproject", "修改项目异常。", false,
+                "EXEC sp_rename @old, @new, 'COLUMN'", "@old", "kq_attendancelist." + QuoteColumn(strOldField), "@new", strNewField ?? "");
         }
 
         //修改迟到、早退次数及各类假、旷工天数
         public transitinfo updateAtendancelist(string strid, int nLate, int nLeaveearly, decimal fthingsleave, decimal fsickleave, decimal fworkleave, decimal fstatutoryleave, decimal fotherleave, decimal fabsenteeism)
         {
-            return execute("updateAtendancelist", "修改考勤统计异常。", "update kq_attendancelist set [迟到次数]=@late,[早退次数]=@early,[事假天数]=@thingsleave,[病假天数]=@sickleave,[公出天数]=@workleave,[带薪假天数]=@statutoryleave,[其他假天数]=@otherleave,[旷工天数]=@absenteeism where [id]=@id",
+            return ls_command.Execute("kq_attendancelistDAO.cs updateAtendancelist", "修改考勤统计异常。", false,
+                "update kq_attendancelist set [迟到次数]=@late,[早退次数]=@early,[事假天数]=@thingsleave,[病假天数]=@sickleave,[公出天数]=@workleave,[带薪假天数]=@statutoryleave,[其他假天数]=@otherleave,[旷工天数]=@absenteeism where [id]=@id",
                 "@id", strid ?? "", "@late", nLate, "@early", nLeaveearly, "@thingsleave", fthingsleave, "@sickleave", fsickleave, "@workleave", fworkleave, "@statutoryleave", fstatutoryleave, "@otherleave", fotherleave, "@absenteeism", fabsenteeism);
         }
 
         //审核：摘要记为已审核
         public transitinfo updateAtendancelist(string strid)
         {
-            return execute("updateAtendancelist", "审核考勤统计异常。", "update kq_attendancelist set [摘要]='已审核' where [id]=@id", "@id", strid ?? "");
+            return ls_command.Execute("kq_attendancelistDAO.cs updateAtendancelist", "审核考勤统计异常。", false,
+                "update kq_attendancelist set [摘要]='已审核' where [id]=@id", "@id", strid ?? "");
         }
 
+        //删除一条统计记录
         public transitinfo del_id(int nid)
         {
-            return execute("del_id", "删除数据异常。", "DELETE kq_attendancelist where [id]=@id", "@id", nid);
+            return ls_command.Execute("kq_attendancelistDAO.cs del_id", "删除数据异常。", false,
+                "DELETE kq_attendancelist where [id]=@id", "@id", nid);
         }
 
         //删除此日期及以前的记录
         public transitinfo delData(int nDate)
         {
-            return execute("delData", "删除数据异常。", "DELETE kq_attendancelist where [终止日期]<=@date", "@date", nDate);
+            return ls_command.Execute("kq_attendancelistDAO.cs delData", "删除数据异常。", false,
+                "DELETE kq_attendancelist where [终止日期]<=@date", "@date", nDate);
         }
 
         //删除将重新生成的日期范围（不含截止日）内的记录
         public transitinfo delData(int nDateStar, int nDateEnd)
         {
-            return execute("delData", "删除数据异常。", "DELETE kq_attendancelist where [起始日期]>=@datestar AND [终止日期]<@dateend", "@datestar", nDateStar, "@dateend", nDateEnd);
+            return ls_command.Execute("kq_attendancelistDAO.cs delData", "删除数据异常。", false,
+                "DELETE kq_attendancelist where [起始日期]>=@datestar AND [终止日期]<@dateend", "@datestar", nDateStar, "@dateend", nDateEnd);
         }
 
         //自动生成的一条统计记录：应到、实到、未到天数及迟到、早退次数
         public transitinfo insAtendancelist(string strStaffid, string strName, string strDepartment, int nDateStar, int nDateEnd, string strRemark, float fworkday, float fpresent, float fabsent, int nLate, int nEarly)
         {
-            return execute("insAtendancelist", "添加考勤统计异常。", "insert into kq_attendancelist ([人员编号],[姓名],[所属机构],[起始日期],[终止日期],[摘要],[应到天数],[实到天数],[未到天数],[迟到次数],[早退次数]) values (@staff,@name,@dept,@datestar,@dateend,@remark,@workday,@present,@absent,@late,@early)",
+            return ls_command.Execute("kq_attendancelistDAO.cs insAtendancelist", "添加考勤统计异常。", false,
+                "insert into kq_attendancelist ([人员编号],[姓名],[所属机构],[起始日期],[终止日期],[摘要],[应到天数],[实到天数],[未到天数],[迟到次数],[早退次数]) values (@staff,@name,@dept,@datestar,@dateend,@remark,@workday,@present,@absent,@late,@early)",
                 "@staff", strStaffid ?? "", "@name", strName ?? "", "@dept", strDepartment ?? "", "@datestar", nDateStar, "@dateend", nDateEnd, "@remark", strRemark ?? "",
                 "@workday", Convert.ToDecimal(fworkday), "@present", Convert.ToDecimal(fpresent), "@absent", Convert.ToDecimal(fabsent), "@late", nLate, "@early", nEarly);
         }

@@ -1,7 +1,3 @@
-using System;
-using System.Configuration;
-using System.Data;
-using System.Data.SqlClient;
 using LS.Model;
 using LS.DAL_SQL;
 
@@ -12,11 +8,6 @@ namespace KQ.DAL_SQL
     /// </summary>
     public class kq_iplistDAO
     {
-        ls_configstring configstringDAO = new ls_configstring();
-        datasetinfo dsinfo = new datasetinfo();
-        transitinfo trinfo = new transitinfo();
-        ls_exception exlog = new ls_exception();
-
         //点分IP转为数字形式，已是数字形式的原样保存
         private static string ipNumber(string strIP)
         {
@@ -24,82 +15,25 @@ namespace KQ.DAL_SQL
             return nIP < 0 ? (strIP ?? "").Trim() : nIP.ToString();
         }
 
-        /// <summary>
-        /// 添加IP段
-        /// </summary>
+        //添加IP段
         public transitinfo insIP(string strIPStar, string strIPEnd)
         {
-            trinfo = new transitinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand cmd = cona.CreateCommand();
-                cmd.CommandText = "INSERT INTO kq_iplist ([ipstar],[ipend]) VALUES (@ipstar,@ipend)";
-                cmd.Parameters.AddWithValue("@ipstar", ipNumber(strIPStar));
-                cmd.Parameters.AddWithValue("@ipend", ipNumber(strIPEnd));
-                try
-                {
-                    if (cona.State == ConnectionState.Closed) cona.Open();
-                    trinfo.rowsnum = cmd.ExecuteNonQuery();
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_iplistDAO.cs insIP", ex.Message);
-                    trinfo.strException = "添加IP段异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
+            return ls_command.Execute("kq_iplistDAO.cs insIP", "添加IP段异常。", false,
+                "INSERT INTO kq_iplist ([ipstar],[ipend]) VALUES (@ipstar,@ipend)", "@ipstar", ipNumber(strIPStar), "@ipend", ipNumber(strIPEnd));
         }
 
-        /// <summary>
-        /// 查询IP段：id、起始IP、终止IP
-        /// </summary>
+        //查询IP段：id、起始IP、终止IP
         public datasetinfo selectkqiplist()
         {
-            dsinfo = new datasetinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlDataAdapter da = new SqlDataAdapter("select [id],[ipstar],[ipend] from kq_iplist order by [id]", cona);
-                DataSet ds = new DataSet();
-                try
-                {
-                    da.Fill(ds);
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_iplistDAO.cs selectkqiplist", ex.Message);
-                    dsinfo.strException = "查询IP段异常。";
-                    return dsinfo;
-                }
-                dsinfo.ds = ds;
-            }
-            return dsinfo;
+            return ls_command.Query("kq_iplistDAO.cs selectkqiplist", "查询IP段异常。",
+                "select [id],[ipstar],[ipend] from kq_iplist order by [id]");
         }
 
-        /// <summary>
-        /// 删除IP段
-        /// </summary>
+        //删除IP段
         public transitinfo delIPid(string strId)
         {
-            trinfo = new transitinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand cmd = cona.CreateCommand();
-                cmd.CommandText = "DELETE kq_iplist WHERE [id]=@id";
-                cmd.Parameters.AddWithValue("@id", strId ?? "");
-                try
-                {
-                    if (cona.State == ConnectionState.Closed) cona.Open();
-                    trinfo.rowsnum = cmd.ExecuteNonQuery();
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_iplistDAO.cs delIPid", ex.Message);
-                    trinfo.strException = "删除IP段异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
+            return ls_command.Execute("kq_iplistDAO.cs delIPid", "删除IP段异常。", false,
+                "DELETE kq_iplist WHERE [id]=@id", "@id", strId ?? "");
         }
     }
 }

@@ -1,7 +1,3 @@
-using System;
-using System.Configuration;
-using System.Data;
-using System.Data.SqlClient;
 using LS.Model;
 using LS.DAL_SQL;
 
@@ -12,128 +8,39 @@ namespace KQ.DAL_SQL
     /// </summary>
     public class kq_staffipDAO
     {
-        ls_configstring configstringDAO = new ls_configstring();
-        datasetinfo dsinfo = new datasetinfo();
-        transitinfo trinfo = new transitinfo();
-        ls_exception exlog = new ls_exception();
-
-        /// <summary>
-        /// 人员是否绑定了此IP：rowscount>0为是
-        /// </summary>
+        //人员是否绑定了此IP：rowscount>0为是
         public transitinfo selectstaffip(string strStaffid, string strIP)
         {
-            return selectconn("[staffid]=@staffid AND [ip]=@ip", strStaffid, strIP);
+            return ls_command.Execute("kq_staffipDAO.cs selectstaffip", "查询人员IP异常。", true,
+                "select count(*) from kq_staffip where [staffid]=@staffid AND [ip]=@ip", "@staffid", strStaffid ?? "", "@ip", strIP ?? "");
         }
 
-        /// <summary>
-        /// 人员绑定的IP数：rowscount为0则未绑定
-        /// </summary>
+        //人员绑定的IP数：rowscount为0则未绑定
         public transitinfo selectstaffip(string strStaffid)
         {
-            return selectconn("[staffid]=@staffid", strStaffid, "");
+            return ls_command.Execute("kq_staffipDAO.cs selectstaffip", "查询人员IP异常。", true,
+                "select count(*) from kq_staffip where [staffid]=@staffid", "@staffid", strStaffid ?? "");
         }
 
-        private transitinfo selectconn(string strWhere, string strStaffid, string strIP)
-        {
-            trinfo = new transitinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand cmd = cona.CreateCommand();
-                cmd.CommandText = "select count(*) from kq_staffip where " + strWhere;
-                cmd.Parameters.AddWithValue("@staffid", strStaffid ?? "");
-                cmd.Parameters.AddWithValue("@ip", strIP ?? "");
-                try
-                {
-                    if (cona.State == ConnectionState.Closed) cona.Open();
-                    trinfo.rowscount = Convert.ToInt32(cmd.ExecuteScalar());
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_staffipDAO.cs selectstaffip", ex.Message);
-                    trinfo.strException = "查询人员IP异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
-        }
-
-        /// <summary>
-        /// 人员IP列表
-        /// </summary>
+        //人员IP列表
         public datasetinfo selectsatffiplist()
         {
-            dsinfo = new datasetinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlDataAdapter da = new SqlDataAdapter("select * from kq_staffip order by [staffid],[id]", cona);
-                DataSet ds = new DataSet();
-                try
-                {
-                    da.Fill(ds);
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_staffipDAO.cs selectsatffiplist", ex.Message);
-                    dsinfo.strException = "查询人员IP列表异常。";
-                    return dsinfo;
-                }
-                dsinfo.ds = ds;
-            }
-            return dsinfo;
+            return ls_command.Query("kq_staffipDAO.cs selectsatffiplist", "查询人员IP列表异常。",
+                "select * from kq_staffip order by [staffid],[id]");
         }
 
-        /// <summary>
-        /// 绑定人员IP
-        /// </summary>
+        //绑定人员IP
         public transitinfo insIP(string strstaffid, string strStaffname, string strIP)
         {
-            trinfo = new transitinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand cmd = cona.CreateCommand();
-                cmd.CommandText = "INSERT INTO kq_staffip ([staffid],[staffname],[ip]) VALUES (@staffid,@staffname,@ip)";
-                cmd.Parameters.AddWithValue("@staffid", strstaffid ?? "");
-                cmd.Parameters.AddWithValue("@staffname", strStaffname ?? "");
-                cmd.Parameters.AddWithValue("@ip", strIP ?? "");
-                try
-                {
-                    if (cona.State == ConnectionState.Closed) cona.Open();
-                    trinfo.rowsnum = cmd.ExecuteNonQuery();
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_staffipDAO.cs insIP", ex.Message);
-                    trinfo.strException = "添加人员IP异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
+            return ls_command.Execute("kq_staffipDAO.cs insIP", "添加人员IP异常。", false,
+                "INSERT INTO kq_staffip ([staffid],[staffname],[ip]) VALUES (@staffid,@staffname,@ip)", "@staffid", strstaffid ?? "", "@staffname", strStaffname ?? "", "@ip", strIP ?? "");
         }
 
-        /// <summary>
-        /// 删除人员绑定的IP
-        /// </summary>
+        //删除人员绑定的IP
         public transitinfo delIP(string strStaffid)
         {
-            trinfo = new transitinfo();
-            using (SqlConnection cona = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand cmd = cona.CreateCommand();
-                cmd.CommandText = "DELETE kq_staffip WHERE [staffid]=@staffid";
-                cmd.Parameters.AddWithValue("@staffid", strStaffid ?? "");
-                try
-                {
-                    if (cona.State == ConnectionState.Closed) cona.Open();
-                    trinfo.rowsnum = cmd.ExecuteNonQuery();
-                }
-                catch (Exception ex)
-                {
-                    exlog.insexception("kq_staffipDAO.cs delIP", ex.Message);
-                    trinfo.strException = "删除人员IP异常。";
-                    return trinfo;
-                }
-            }
-            return trinfo;
+            return ls_command.Execute("kq_staffipDAO.cs delIP", "删除人员IP异常。", false,
+                "DELETE kq_staffip WHERE [staffid]=@staffid", "@staffid", strStaffid ?? "");
         }
     }
 }
