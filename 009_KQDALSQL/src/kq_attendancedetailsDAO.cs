@@ -119,8 +119,9 @@ namespace KQ.DAL_SQL
                     try
                     {
                         DataRow dr = dtall.Rows[i];
+                        DateTime record = Convert.ToDateTime(dr["考勤记录"].ToString());
                         SqlCommand comm = command(conn, "insert into kq_attendancedetails (staffid,staffname,department,attendancedetails,remarks) values (@staff,@name,@dept,@datestar,@remarks)",
-                            dr["人员编号"].ToString(), dr["所属机构"].ToString(), Convert.ToDateTime(dr["考勤记录"].ToString()), DateTime.MinValue);
+                            dr["人员编号"].ToString(), dr["所属机构"].ToString(), record, record);
                         comm.Parameters.AddWithValue("@name", dr["姓名"].ToString());
                         comm.Parameters.AddWithValue("@remarks", dr["备注"].ToString());
                         if (conn.State == ConnectionState.Closed)
@@ -157,8 +158,9 @@ namespace KQ.DAL_SQL
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
+                        DateTime login = Convert.ToDateTime(dt.Rows[i]["登录时间"]);
                         SqlCommand comm = command(conn, "insert into kq_attendancedetails (staffid,staffname,department,attendancedetails,remarks) values (@staff,@name,@dept,@datestar,@remarks)",
-                            dt.Rows[i]["人员编号"].ToString(), dt.Rows[i]["所属机构"].ToString(), Convert.ToDateTime(dt.Rows[i]["登录时间"]), DateTime.MinValue);
+                            dt.Rows[i]["人员编号"].ToString(), dt.Rows[i]["所属机构"].ToString(), login, login);
                         comm.Parameters.AddWithValue("@name", dt.Rows[i]["姓名"].ToString());
                         comm.Parameters.AddWithValue("@remarks", dt.Rows[i]["登录IP"].ToString());
                         if (conn.State == ConnectionState.Closed)

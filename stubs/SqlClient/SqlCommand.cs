@@ -83,6 +83,8 @@ namespace System.Data.SqlClient
             switch (value)
             {
                 case DBNull _: return DBNull.Value;
+                case DateTime d when d.Year < 1753:
+                    throw new System.Data.SqlTypes.SqlTypeException("SqlDateTime overflow. Must be between 1/1/1753 12:00:00 AM and 12/31/9999 11:59:59 PM.");
                 case DateTime d: return d.ToString(d.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
                 case TimeSpan t: return t.ToString("hh\\:mm\\:ss", CultureInfo.InvariantCulture);
                 case decimal m: return (double)m;
