@@ -142,5 +142,18 @@ namespace Tests
             Assert.Empty(evaluation.selectEvaluation_staff("001", 202401, 202401, "0").ds.Tables[0].Rows);
             Assert.Equal(2, evaluation.selectevaluationdate_lock("未锁").ds.Tables[0].Rows.Count);
         }
+
+        [Fact]
+        public void Fractional_peer_scores_lock_in_both_peer_branches()
+        {
+            Assert.Equal(1, evaluation.updateevaluation(Import(new[] { "001", "张三", "办公室", "84", "良好", "80", "90", "70.4", "85" }), "202401", "办公室").dsrowscount);
+            evaluation.Addlevaluation(Columns, new double[] { 4.5, 5, 4, 3 }, "001", "202401", "101", "0", "");
+            evaluation.Addlevaluation(Columns, new double[] { 4.5, 4, 4, 3.5 }, "004", "202401", "101", "0", "");
+            Assert.Null(evaluation.lockevaluationdate(202401, "锁").strException);
+            // 001: peers x20 = 90 100 80 60, blended with 80 90 70.4 85 = 85 95 75.2 72.5, weighted 85.27.
+            Assert.Equal(new object[] { 85.27, "优秀" }, new[] { Final("001")["考核得分"], Final("001")["考核等第"] });
+            // 004, peers only: 90 80 80 70, weighted 78.
+            Assert.Equal(new object[] { 78.0, "良好", 90.0 }, new[] { Final("004")["考核得分"], Final("004")["考核等第"], Final("004")["工作态度"] });
+        }
     }
 }

@@ -386,7 +386,7 @@ namespace KH.BLL
                                 {
                                     for (int m = 0; m < db.Count(); m++)
                                     {
-                                        db[m] = db[m] + Convert.ToInt32(dt3.Rows[k][arr[m]].ToString());
+                                        db[m] = db[m] + Convert.ToDouble(dt3.Rows[k][arr[m]].ToString());
                                     }
                                 }
                                 for (int p = 0; p < db.Count(); p++)
@@ -484,7 +484,7 @@ namespace KH.BLL
                                 {
                                     for (int m = 0; m < db.Count(); m++)
                                     {
-                                        db[m] = db[m] + Convert.ToInt32(dt3.Rows[k][arr[m]].ToString());
+                                        db[m] = db[m] + Convert.ToDouble(dt3.Rows[k][arr[m]].ToString());
                                     }
                                 }
                                 for (int p = 0; p < db.Count(); p++)
