@@ -166,6 +166,7 @@ namespace Tests
             Ok(checks.insCheck("申请", "cg-1", "c1", "王五", "1", "", ""));
             Ok(checks.insCheck("申请", "cg-1", "c2", "赵六", "2", "", ""));
             Ok(checks.insCheck("申请", "cg-1", "c3", "钱七", "3", "", ""));
+            Assert.Equal("插入审核异常。", checks.insCheck("申请", "cg-1", "c4", "孙八", "二级", "", "").strException);
             Assert.Equal(1, checks.updateCheck("cg-1", "c1", "同意", "可以").rowscount);
             Assert.Equal(new[] { "c1", "c2", "c3" }, Col(checks.selectCheck_iouid("cg-1", "申请"), "checker"));
             Assert.Equal(new[] { "c3", "c2" }, Col(checks.selectCheck_iouid("cg-1", "申请", "未审核"), "checker"));

@@ -130,8 +130,9 @@ namespace Tests
         {
             string dcid = Survey("开放时间", "内部");
             DC_Runtime runtime = new DC_Runtime();
-            Assert.Equal(1, runtime.insRuntime(dcid, "14:00:00", "17:30:00").rowsnum);
-            Assert.Equal(1, runtime.insRuntime(dcid, "08:30:00", "11:00:00").rowsnum);
+            Assert.Equal(1, runtime.insRuntime(dcid, "14:00", "17:30").rowsnum);
+            Assert.Equal(1, runtime.insRuntime(dcid, "8:30", "11:00").rowsnum);
+            Assert.Equal("插入时间段异常。", runtime.insRuntime(dcid, "25:70", "26:00").strException);
             DataTable windows = runtime.select_dcid(dcid).ds.Tables[0];
             Assert.Equal(new[] { new TimeSpan(8, 30, 0), new TimeSpan(14, 0, 0) }, windows.Rows.Cast<DataRow>().Select(r => (TimeSpan)r["datestar"]));
             Assert.Equal(1, runtime.del_id(windows.Rows[0]["id"].ToString()).rowsnum);

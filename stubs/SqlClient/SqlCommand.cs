@@ -77,6 +77,47 @@ namespace System.Data.SqlClient
             return command;
         }
 
+        // A text value written into a column of the declared type, read as SQL Server reads it
+        // and kept as Bind keeps that type; text it can't read is refused with its error.
+        internal static object Store(object value, string declared)
+        {
+            string type = (declared ?? "").ToLowerInvariant();
+            if (!(value is string text))
+            {
+                return value;
+            }
+            text = text.Trim();
+            if (type.Contains("date") || type.StartsWith("time"))
+            {
+                DateTime date = new DateTime(1900, 1, 1);
+                if (text.Length > 0 && !DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && !DateTime.TryParse(text, out date))
+                {
+                    throw new InvalidOperationException("Conversion failed when converting date and/or time from character string.");
+                }
+                return type.StartsWith("time") ? Bind(date.TimeOfDay) : Bind(type == "date" ? date.Date : date);
+            }
+            string affinity = TSqlTranslator.Affinity(type);
+            if (affinity == "TEXT")
+            {
+                return value;
+            }
+            // SQL Server reads blank text as 0, but not as a decimal.
+            if (text.Length == 0 && !type.StartsWith("dec") && !type.StartsWith("numeric"))
+            {
+                return 0;
+            }
+            if (affinity == "INTEGER" && long.TryParse(text, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long whole))
+            {
+                return whole;
+            }
+            if (affinity == "REAL" && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double number))
+            {
+                return number;
+            }
+            throw new InvalidOperationException(affinity == "INTEGER" ? "Conversion failed when converting the nvarchar value '" + value + "' to data type int."
+                : "Error converting data type nvarchar to " + (type.StartsWith("float") || type.StartsWith("real") ? "float." : "numeric."));
+        }
+
         // Values as SQL Server stores them: dates as sortable text, decimals as numbers.
         private static object Bind(object value)
         {

@@ -28,6 +28,9 @@ namespace System.Data.SqlClient
         public void Open()
         {
             Inner.Open();
+            // Text columns compare as SQL Server's usual collation does: case and trailing blanks aside.
+            Inner.CreateCollation("TSQL", (a, b) => string.CompareOrdinal(a.TrimEnd(' ').ToLowerInvariant(), b.TrimEnd(' ').ToLowerInvariant()));
+            Inner.CreateFunction("tsql_value", (object value, string type) => SqlCommand.Store(value, type), true);
             using (SqliteCommand command = Inner.CreateCommand())
             {
                 command.CommandText = Catalog;

@@ -152,8 +152,9 @@ namespace System.Data.SqlClient
             return found ?? typeof(string);
         }
 
-        // SQL Server converts a value to its column's type when it is written; SQLite keeps what
-        // it is given, so the same conversion happens here when it is read.
+        // SQL Server holds each value in its column's type; SQLite holds numbers and dates in its
+        // own few types (text written is converted by tsql_value), so they take the column's
+        // type here when read.
         private static object Convert(object value, Type type)
         {
             if (value is DBNull || value.GetType() == type)

@@ -98,7 +98,44 @@ namespace System.Data.SqlClient
             {
                 nodes.Insert(nodes.IndexOf(words[0]) + 1, new Node(Kind.Word, " FROM"));
             }
+            // SQL Server converts each value written to its column's declared type: here the value
+            // is handed to tsql_value (SqlCommand.Store) with that type.
+            Node table = words.Count < 4 ? null : words[0].Is("INSERT") ? words[words[1].Is("INTO") ? 2 : 1] : words[0].Is("UPDATE") && words[2].Is("SET") ? words[1] : null;
+            int list = words.IndexOf(table) + 1;
+            if (table != null && words[0].Is("INSERT") && words[list].Kind == Kind.Group)
+            {
+                List<string> columns = SplitCommas(words[list].Items).Select(Join).ToList();
+                foreach (Node row in words.Skip(list + 1).Where(n => n.Kind == Kind.Group))
+                {
+                    row.Items = Commas(SplitCommas(row.Items).Select((value, i) => Typed(table, columns[i], value)));
+                }
+            }
+            else if (table != null && words[0].Is("UPDATE"))
+            {
+                int set = nodes.IndexOf(words[2]) + 1;
+                int end = nodes.FindIndex(set, n => n.Is("WHERE") || n.Is("FROM"));
+                end = end < 0 ? nodes.Count : end;
+                List<Node> assignments = Commas(SplitCommas(nodes.GetRange(set, end - set)).Select(a =>
+                {
+                    int equals = a.FindIndex(n => n.Kind == Kind.Symbol && n.Value == "=");
+                    return a.Take(equals + 1).Concat(Typed(table, Join(a.Take(equals)), a.Skip(equals + 1)));
+                }));
+                nodes = nodes.Take(set).Concat(assignments).Concat(nodes.Skip(end)).ToList();
+            }
             return Join(Expressions(nodes, values, used));
+        }
+
+        // tsql_value(value, the declared type of the table's column).
+        private static IEnumerable<Node> Typed(Node table, string column, IEnumerable<Node> value)
+        {
+            string type = "(SELECT type FROM pragma_table_info(" + Literal(table.Value) + ") WHERE name = " + Literal(column) + " COLLATE NOCASE)";
+            yield return new Node(Kind.Word, " tsql_value");
+            yield return new Node(Kind.Group, null) { Items = value.Concat(new[] { new Node(Kind.Symbol, ","), new Node(Kind.Word, type) }).ToList() };
+        }
+
+        private static List<Node> Commas(IEnumerable<IEnumerable<Node>> parts)
+        {
+            return parts.SelectMany((part, i) => i == 0 ? part : new[] { new Node(Kind.Symbol, ",") }.Concat(part)).ToList();
         }
 
         // A CREATE TABLE body: an IDENTITY column becomes SQLite's autoincrementing key, so any
@@ -186,8 +223,8 @@ namespace System.Data.SqlClient
             string lower = type.ToLowerInvariant();
             if ((lower.Contains("char") || lower.Contains("text")) && !after.Any(a => a.Equals("COLLATE", StringComparison.OrdinalIgnoreCase)))
             {
-                // SQL Server's usual collation ignores case.
-                after.Add("COLLATE NOCASE");
+                // SQL Server's usual collation, registered by SqlConnection.
+                after.Add("COLLATE TSQL");
             }
             return new List<Node> { new Node(Kind.Word, " " + words[0] + " " + type + " " + string.Join(" ", after) + " ") };
         }
@@ -306,7 +343,7 @@ namespace System.Data.SqlClient
             return "CAST(strftime('" + format + "'," + value + ") AS INTEGER)";
         }
 
-        private static string Affinity(string type)
+        internal static string Affinity(string type)
         {
             string lower = type.Trim().Trim('[', ']').ToLowerInvariant();
             if (lower.Contains("int"))
@@ -370,14 +407,18 @@ namespace System.Data.SqlClient
 
         private static string Unquote(string text) => text.Substring(1, text.Length - 2).Replace("''", "'");
 
-        private static string Quote(string name)
+        private static string Quote(string name) => "\"" + Bare(name).Replace("\"", "\"\"") + "\"";
+
+        private static string Literal(string name) => "'" + Bare(name).Replace("'", "''") + "'";
+
+        private static string Bare(string name)
         {
             name = name.Trim();
             if (name.StartsWith("[") && name.EndsWith("]"))
             {
                 name = name.Substring(1, name.Length - 2).Replace("]]", "]");
             }
-            return "\"" + name.Replace("\"", "\"\"") + "\"";
+            return name;
         }
 
         private static List<Node> Parse(string sql, ref int i)
