@@ -86,8 +86,12 @@ namespace DC.BLL
                 trinfo.strException = dsinfo.strException;
                 return trinfo;
             }
-            // This reads row 0 without checking the row count, so an id with no matching question
-            // throws here.
+            // An id with no matching question, e.g. one already deleted, is reported, not read.
+            if (dsinfo.ds.Tables[0].Rows.Count == 0)
+            {
+                trinfo.strException = "问卷项目不存在。";
+                return trinfo;
+            }
             trinfo = listDAO.updateField(dsinfo.ds.Tables[0].Rows[0]["columnname"].ToString(), dsinfo.ds.Tables[0].Rows[0]["dcid"].ToString());
             if (trinfo.strException != null)
             {
