@@ -180,6 +180,21 @@ namespace Tests
             Assert.Equal(0L, Db.Run("SELECT COUNT(*) FROM kq_attendancedetails WHERE staffid='002'"));
             DataTable rows = sheet.selectAttendance("", "所有", today.AddDays(-2).ToString("yyyy-MM-dd"), today.ToString("yyyy-MM-dd")).ds.Tables[0];
             Assert.Equal(new[] { "001:自动计算:1:1:0", "002:自动计算:1:0:1", "001:休息日:0:0:0", "002:休息日:0:0:0" }, rows.Rows.Cast<DataRow>().Take(4).Select(r => r[0] + ":" + r["摘要"] + ":" + Convert.ToDecimal(r["应到天数"]) + ":" + Convert.ToDecimal(r["实到天数"]) + ":" + Convert.ToDecimal(r["未到天数"])));
+
+            // A failed clock-record insert (a login logged twice against a unique index), or a
+            // failed daily row (a staff row listed twice) followed by successful ones, is returned
+            // and the update date stays, so the next run regenerates the range.
+            new kq_infoDAO().upDate(today.AddDays(-2).ToString("yyyy-MM-dd"));
+            Db.Run("CREATE UNIQUE INDEX kq_details_once ON kq_attendancedetails(staffid, attendancedetails)");
+            Login("001", "张三", "办公室", day + "07:50", "192.168.1.5");
+            Assert.Equal("登录记录写入考勤明细异常。", details.upData().strException);
+            Assert.Equal(today.AddDays(-2).ToString("yyyy-MM-dd"), system.selectkqinfo().ds.Tables[0].Rows[0]["updatetime"]);
+            Db.Run("DELETE ls_stafflog WHERE id=(SELECT MAX(id) FROM ls_stafflog)");
+            Db.Run("CREATE UNIQUE INDEX kq_list_once ON kq_attendancelist([人员编号],[起始日期])");
+            Db.Staff("001", "张三", "办公室");
+            Db.Staff("003", "王五", "办公室");
+            Assert.Equal("添加考勤统计异常。", details.upData().strException);
+            Assert.Equal(today.AddDays(-2).ToString("yyyy-MM-dd"), system.selectkqinfo().ds.Tables[0].Rows[0]["updatetime"]);
         }
 
         [Fact]

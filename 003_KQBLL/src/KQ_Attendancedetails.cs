@@ -176,10 +176,11 @@ namespace KQ.BLL
         public LS.Model.transitinfo upData_0(string strUpdatetime, string strLastDate)
         {
             // Returns without doing anything unless a settings row exists and netatt is "T". If
-            // reading settings fails, the trinfo returned is whatever this instance last held.
+            // reading settings fails, its error is returned.
             dsinfo = kqinfoDAO.selectkqinfo();
             if (dsinfo.strException != null)
             {
+                trinfo.strException = dsinfo.strException;
                 return trinfo;
             }
             if (dsinfo.ds.Tables[0].Rows.Count > 0)
@@ -243,6 +244,10 @@ namespace KQ.BLL
                                 }                                
                             }
                             trinfo = attendancedetailsDAO.insAttendancedetails_stafflog(dtnew);
+                            if (trinfo.strException != null)
+                            {
+                                return trinfo;
+                            }
                         }
                         else
                         {
@@ -271,6 +276,10 @@ namespace KQ.BLL
                                     }
                                 }
                                 trinfo = attendancedetailsDAO.insAttendancedetails_stafflog(dtnew);
+                                if (trinfo.strException != null)
+                                {
+                                    return trinfo;
+                                }
                             }
 
                         }
@@ -287,9 +296,8 @@ namespace KQ.BLL
 
                     //计算考勤信息
                     dsinfo = attregulationDAO.selectattregulation();
-                    // Summaries are computed only when both shift rules and staff exist. Results
-                    // of insAtendancelist are not checked, so trinfo holds only the last insert's
-                    // result.
+                    // Summaries are computed only when both shift rules and staff exist. The first
+                    // failed insAtendancelist is returned at once.
                     if (dsinfo.ds.Tables[0].Rows.Count > 0)
                     {
                         DataTable dt_attregulation = dsinfo.ds.Tables[0];
@@ -440,6 +448,10 @@ namespace KQ.BLL
                                         dt_staff.Rows[i]["所属机构"].ToString(), idt, idt,
                                         strattresult, nworkday,
                                         nworkday - nabsenteeism, nabsenteeism, nlate, nearly);
+                                    if (trinfo.strException != null)
+                                    {
+                                        return trinfo;
+                                    }
                                     //人员整理
                                 }
                             }
@@ -466,6 +478,7 @@ namespace KQ.BLL
             dsinfo = kqinfoDAO.selectkqinfo();
             if (dsinfo.strException != null)
             {
+                trinfo.strException = dsinfo.strException;
                 return trinfo;
             }
             if (dsinfo.ds.Tables[0].Rows.Count > 0)
