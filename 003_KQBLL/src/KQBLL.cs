@@ -197,7 +197,13 @@ namespace KQ.BLL
                 return dsinfo;
             }
             dsinfo = attendancelistDAO.selectattendance(strStaff, strDepartment, nstarTime,nendTime);
+            if (dsinfo.ds == null)
+            {
+                dsinfo.strException = "未查到数据。";
+                return dsinfo;
+            }
             DataSet ds = dsinfo.ds;
+            int ncount = ds.Tables[0].Rows.Count;
             if (ds.Tables[0].Rows.Count > 0)
             {
                 DataRow dr = ds.Tables[0].NewRow();
@@ -224,9 +230,9 @@ namespace KQ.BLL
             }
             
             dsinfo = new LS.Model.datasetinfo();
-            // dsrowscount comes from the shared trinfo field, not from this query. It reflects
-            // whatever the last transitinfo-returning call on this instance left there.
-            dsinfo.dsrowscount = trinfo.rowscount;
+            // ncount is captured before the blank and totals rows are added, so it counts real
+            // data rows only.
+            dsinfo.dsrowscount = ncount;
             dsinfo.ds = ds;
             return dsinfo;
         }
@@ -498,7 +504,17 @@ namespace KQ.BLL
         {
             // strProjectA is not used. Deletion is keyed only on the date, converted to yyyyMMdd
             // as an integer.
-            int ndate = Convert.ToInt32(strDate.Replace("-",""));
+            int ndate;
+            try
+            {
+                ndate = Convert.ToInt32(strDate.Replace("-",""));
+            }
+            catch (Exception ex)
+            {
+                exlog.insexception("KQ_Attendancelist.cs delData", ex.Message);
+                trinfo.strException = "日期格式有误。";
+                return trinfo;
+            }
             trinfo = attendancelistDAO.delData(ndate);
             return trinfo;
         }

@@ -111,6 +111,10 @@ namespace KQ.BLL
         public LS.Model.datasetinfo selectkqiplist()
         {
             dsinfo = iplistDAO.selectkqiplist();
+            if (dsinfo.strException != null)
+            {
+                return dsinfo;
+            }
 
             for (int i = 0; i < dsinfo.ds.Tables[0].Rows.Count; i++)
             {
