@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 using GZ.BLL;
+using GZ.DAL_SQL;
 using LS.DAL_SQL;
 using Xunit;
 
@@ -144,6 +145,8 @@ namespace Tests
             Assert.Equal(new[] { "A2", "A3" }, Column(items.selectFieldAndDepartment("工资", "办公室").ds.Tables[0], "列名"));
             // A department without a column of its own sees every item.
             Assert.Equal(3, items.selectFieldAndDepartment("工资", "后勤").ds.Tables[0].Rows.Count);
+            // So does an empty list of departments.
+            Assert.Equal(3, new gz_projectB_DAO().selectField_ds("工资", new DataSet { Tables = { new DataTable() } }).ds.Tables[0].Rows.Count);
             Db.Run("DELETE ls_department WHERE department='财务处'");
             Assert.Null(items.UpdateProjectB_Department().strException);
             Assert.Equal(0, pub.selectproject("gz_project_b", "财务处").columnscount);

@@ -141,7 +141,7 @@ namespace GZ.DAL_SQL
         public datasetinfo selectField_ds(string strProjectA, DataSet ds)
         {
             dsinfo = new datasetinfo();
-            bool boljud = true;
+            bool boljud = ds.Tables[0].Rows.Count > 0;
             //判断列表中的部门在机构表中是否存在
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
@@ -194,7 +194,7 @@ namespace GZ.DAL_SQL
                     dsinfo.ds = dsa;
                 }
             }
-            else //列表中部门有一个以上在机构表中不存在，则查询默认的字段
+            else //列表为空，或列表中部门有一个以上在机构表中不存在，则查询默认的字段
             {
                 dsinfo = selectField_All(strProjectA);
             }
