@@ -296,9 +296,12 @@ namespace GZ.BLL
 
             DataSet GZ_dataset = new DataSet();
             GZ_dataset.Tables.Add(GZ_dataTable);
-            // The result of upload is not assigned to trinfo. The method returns the outcome of
-            // the last marker update, whether or not the sample data was stored.
-            GZWageBLL.upload(GZ_dataset, "办公室", "工资");
+            dsinfo = GZWageBLL.upload(GZ_dataset, "办公室", "工资");
+            if (dsinfo.strException != null)
+            {
+                trinfo.strException = dsinfo.strException;
+                return trinfo;
+            }
 
             return trinfo;
         }

@@ -90,8 +90,11 @@ namespace GZ.BLL
                 trinfo.strException = dsinfo.strException;
                 return trinfo;
             }
-            // This assumes selectProjectAll returned at least one row. Rows[0] throws if the
-            // category is unknown.
+            if (dsinfo.ds.Tables[0].Rows.Count == 0)
+            {
+                trinfo.strException = "工资类型不存在。";
+                return trinfo;
+            }
             string strTableName=dsinfo.ds.Tables[0].Rows[0]["tablename"].ToString();
 
 

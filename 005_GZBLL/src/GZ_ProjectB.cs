@@ -242,7 +242,7 @@ namespace GZ.BLL
             }
             else if (ltrinfo.rowscount > 0)
             {
-                trinfo.rowscount = ltrinfo.rowscount;
+                trinfo = ltrinfo;
                 return trinfo;
             }
 
@@ -281,6 +281,10 @@ namespace GZ.BLL
         public datasetinfo selectFieldList_view(string strProjectA,string strDepartment)
         {
             dsinfo = projectB_DAO.selectFieldList_view(strProjectA, strDepartment);
+            if (dsinfo.strException != null)
+            {
+                return dsinfo;
+            }
             // The fourth column is renamed for display. The query has to return at least four
             // columns.
             dsinfo.ds.Tables[0].Columns[3].ColumnName = "字段顺序";

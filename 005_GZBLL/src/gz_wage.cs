@@ -175,7 +175,10 @@ namespace GZ.BLL
                 return dsinfo;
             }
             dsinfo = wageDAO.selectwage(strStaff, nDateStar, nDateEnd, strProjectA);
-            dsinfo.dsrowscount = trinfo.rowscount;
+            if (dsinfo.ds != null)
+            {
+                dsinfo.dsrowscount = dsinfo.ds.Tables[0].Rows.Count;
+            }
             // This overload passes the account, so the decrypt step can apply the account's column
             // visibility rule.
             dsinfo = ds_decry(dsinfo, strProjectA, "desc");
@@ -212,7 +215,11 @@ namespace GZ.BLL
             }
             string strTable = ti.strTable;
             dsinfo = wageDAO.selectwage(strStaff, strDepartment, nDateStar, nDateEnd, strTable, strProjectA);
-            dsinfo.dsrowscount = trinfo.rowscount;
+            if (dsinfo.strException != null)
+            {
+                return dsinfo;
+            }
+            dsinfo.dsrowscount = dsinfo.ds.Tables[0].Rows.Count;
             // Decryption starts at column 4 and the sort is ascending. selectWage_sum relies on
             // this table shape.
             dsinfo = ds_decry(dsinfo, 4, "");
@@ -340,6 +347,7 @@ namespace GZ.BLL
                 {
                     return dsinfo;
                 }
+                dsinfo.dsrowscount = ds.Tables[0].Rows.Count;
                 // Only the first project row's view0 flag is read. "否" hides unmarked item
                 // columns.
                 if (dsinfo.ds.Tables[0].Rows[0]["view0"].ToString().Trim() == "否")
@@ -472,6 +480,11 @@ namespace GZ.BLL
                 // Reuses the detail query. Its table ends with the blank and 合计 rows, which the
                 // copy below leaves out.
                 dsinfo = selectWage(strProjectA, strStaff, strDepartment, strDateStar, strDateEnd);
+                if (dsinfo.strException != null)
+                {
+                    return dsinfo;
+                }
+                dsinfo.dsrowscount = dt_staff.Rows.Count;
                 // Dropping the department and date columns leaves the person id and name at
                 // indexes 0 and 1, with values from index 2 on.
                 dsinfo.ds.Tables[0].Columns.Remove("所属机构");
@@ -685,6 +698,10 @@ namespace GZ.BLL
             }
             string strTable = ti.strTable;
             dsinfo = wageDAO.selectwage(strStaff, strDepartment, nDateStar, nDateEnd, strTable, strProjectA, strXiangmu);
+            if (dsinfo.strException != null)
+            {
+                return dsinfo;
+            }
 
 
 
@@ -769,6 +786,10 @@ namespace GZ.BLL
             }
             string strTable = ti.strTable;
             dsinfo = wageDAO.selectwage(strStaff, strDepartment, nDateStar, nDateEnd, strTable, strProjectA);
+            if (dsinfo.strException != null)
+            {
+                return dsinfo;
+            }
 
             byte[] key = configstringDAO.Decryppassting();
             // Decrypts every column from index 4, with no sorting and no totals.
