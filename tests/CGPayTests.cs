@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Threading.Tasks;
 using CG.DAL_SQL;
+using LS.DAL_SQL;
 using Xunit;
 using static Tests.CGTests;
 
@@ -89,6 +91,14 @@ namespace Tests
             Assert.Equal(new[] { second }, Col(quotas.SelectQuota("额度减少", "所有", "所有", Yesterday, Tomorrow), "id"));
             Assert.Equal(new[] { first }, Col(quotas.SelectQuota("所有", "已分配", "办公室", Yesterday, Tomorrow), "id"));
             Assert.Empty(Col(quotas.SelectQuota("所有", "所有", "所有", Tomorrow, Tomorrow.AddDays(1)), "id"));
+        }
+
+        [Fact]
+        public void Quotas_inserted_at_once_by_separate_requests_each_carry_the_balance_forward()
+        {
+            Parallel.For(0, 40, new ParallelOptions { MaxDegreeOfParallelism = 8 },
+                i => Ok(new CgQuotaDAO().InsQuota("办公室", 100, "", "", "", "追加", "", "已分配", "f1", "财务")));
+            Assert.Equal(4000.0, Row(new ls_publicclass().selectLastRow("cg_quota"))["balance"]);
         }
 
         [Fact]

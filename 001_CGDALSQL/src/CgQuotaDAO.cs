@@ -22,6 +22,7 @@ namespace CG.DAL_SQL
         datasetinfo dsinfo = new datasetinfo();
         ls_exception exlog = new ls_exception();
         ls_configstring configstringDAO = new ls_configstring();
+        static readonly object quotaLock = new object();
 
 
         //插入要更改的额度
@@ -40,82 +41,86 @@ namespace CG.DAL_SQL
             //插入要更改的额度
             double balance = 0; //余额
 
-            // The read and the insert are separate steps with no transaction, so two inserts at
-            // once can both start from the same last balance.
-            dsinfo = LsPublicClassDAO.selectLastRow("cg_quota");  //查询最后一行余额
-            // This early return reuses the previous shared trinfo, so fields left from an earlier
-            // call can come back with the error.
-            if (dsinfo.strException != null)
+            // The read of the last balance and the insert that carries it forward run under one
+            // lock shared by every CgQuotaDAO in the process, so two inserts at once do not both
+            // start from the same last balance.
+            lock (quotaLock)
             {
-                trinfo.strException = dsinfo.strException;
-                return trinfo;
-            }
-            // An empty ledger starts from zero: the first entry of 500 gives balance 500, and a
-            // later -200 gives 300.
-            if (dsinfo.ds.Tables[0].Rows.Count>0)
-            {
-                try
+                dsinfo = LsPublicClassDAO.selectLastRow("cg_quota");  //查询最后一行余额
+                // This early return reuses the previous shared trinfo, so fields left from an earlier
+                // call can come back with the error.
+                if (dsinfo.strException != null)
                 {
-                    // Going through ToString means a DBNull balance becomes an empty string and
-                    // fails conversion, which is reported as a balance error.
-                    balance = Convert.ToDouble(dsinfo.ds.Tables[0].Rows[0]["balance"].ToString());
-                }
-                catch
-                {
-                    trinfo.strException = "查询余额出错。";
+                    trinfo.strException = dsinfo.strException;
                     return trinfo;
                 }
-            }
-
-            balance = balance + money;
-
-            trinfo = new transitinfo();
-
-            using (SqlConnection conn1 = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
-            {
-                SqlCommand cmd1 = conn1.CreateCommand();
-
-                cmd1.CommandType = System.Data.CommandType.Text;
-                cmd1.CommandText = @"INSERT INTO cg_quota (
-                    [quotadate]
-                   ,[department]
-                   ,[money]
-                   ,[appid]
-                   ,[appname]
-                   ,[payid]
-                   ,[note]
-                   ,[annex]
-                   ,[balance]
-                   ,[state]
-                   ,[managerid]
-                   ,[manager])VALUES (@quotadate,@department,@money,@appid,@appname,@payid,@note,@annex,@balance,@state,@managerid,@manager); SELECT SCOPE_IDENTITY()";
-                // The entry date is taken from the web server clock, not the database clock.
-                cmd1.Parameters.AddWithValue("@quotadate", DateTime.Now);
-                cmd1.Parameters.AddWithValue("@department", department);
-                cmd1.Parameters.AddWithValue("@money", money);
-                cmd1.Parameters.AddWithValue("@appid", appid);
-                cmd1.Parameters.AddWithValue("@appname", appname);
-                cmd1.Parameters.AddWithValue("@payid", payid);
-                cmd1.Parameters.AddWithValue("@note", note);
-                cmd1.Parameters.AddWithValue("@annex", annex);
-                cmd1.Parameters.AddWithValue("@balance", balance);
-                cmd1.Parameters.AddWithValue("@state", state);
-                cmd1.Parameters.AddWithValue("@managerid", managerid);
-                cmd1.Parameters.AddWithValue("@manager", manager);
-
-                try
+                // An empty ledger starts from zero: the first entry of 500 gives balance 500, and a
+                // later -200 gives 300.
+                if (dsinfo.ds.Tables[0].Rows.Count>0)
                 {
-                    if (conn1.State == System.Data.ConnectionState.Closed)
-                        conn1.Open();
-
-                    // SCOPE_IDENTITY returns the id of this insert only, not rows inserted by
-                    // triggers.
-                    trinfo.strTable = cmd1.ExecuteScalar().ToString();
+                    try
+                    {
+                        // Going through ToString means a DBNull balance becomes an empty string and
+                        // fails conversion, which is reported as a balance error.
+                        balance = Convert.ToDouble(dsinfo.ds.Tables[0].Rows[0]["balance"].ToString());
+                    }
+                    catch
+                    {
+                        trinfo.strException = "查询余额出错。";
+                        return trinfo;
+                    }
                 }
-                catch (Exception ex)
+
+                balance = balance + money;
+
+                trinfo = new transitinfo();
+
+                using (SqlConnection conn1 = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
                 {
-                    exlog.insexception("CgQuotaDAO.cs InsQuota", ex.Message);
-                    trinfo.strException = "插入记录异常。";
+                    SqlCommand cmd1 = conn1.CreateCommand();
+
+                    cmd1.CommandType = System.Data.CommandType.Text;
+                    cmd1.CommandText = @"INSERT INTO cg_quota (
+                        [quotadate]
+                       ,[department]
+                       ,[money]
+                       ,[appid]
+                       ,[appname]
+                       ,[payid]
+                       ,[note]
+                       ,[annex]
+                       ,[balance]
+                       ,[state]
+                       ,[managerid]
+                       ,[manager])VALUES (@quotadate,@department,@money,@appid,@appname,@payid,@note,@annex,@balance,@state,@managerid,@manager); SELECT SCOPE_IDENTITY()";
+                    // The entry date is taken from the web server clock, not the database clock.
+                    cmd1.Parameters.AddWithValue("@quotadate", DateTime.Now);
+                    cmd1.Parameters.AddWithValue("@department", department);
+                    cmd1.Parameters.AddWithValue("@money", money);
+                    cmd1.Parameters.AddWithValue("@appid", appid);
+                    cmd1.Parameters.AddWithValue("@appname", appname);
+                    cmd1.Parameters.AddWithValue("@payid", payid);
+                    cmd1.Parameters.AddWithValue("@note", note);
+                    cmd1.Parameters.AddWithValue("@annex", annex);
+                    cmd1.Parameters.AddWithValue("@balance", balance);
+                    cmd1.Parameters.AddWithValue("@state", state);
+                    cmd1.Parameters.AddWithValue("@managerid", managerid);
+                    cmd1.Parameters.AddWithValue("@manager", manager);
+
+                    try
+                    {
+                        if (conn1.State == System.Data.ConnectionState.Closed)
+                            conn1.Open();
+
+                        // SCOPE_IDENTITY returns the id of this insert only, not rows inserted by
+                        // triggers.
+                        trinfo.strTable = cmd1.ExecuteScalar().ToString();
+                    }
+                    catch (Exception ex)
+                    {
+                        exlog.insexception("CgQuotaDAO.cs InsQuota", ex.Message);
+                        trinfo.strException = "插入记录异常。";
+                    }
                 }
             }
             return trinfo;
