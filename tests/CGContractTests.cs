@@ -138,7 +138,7 @@ namespace Tests
             cg_pmlistDAO projects = new cg_pmlistDAO();
             cg_pmdetailsDAO steps = new cg_pmdetailsDAO();
             cg_pmcheckDAO acceptance = new cg_pmcheckDAO();
-            Ok(projects.insPmlist("c-1", "打印机合同", "实施中", "m1", "甲"));
+            Assert.Equal(1, projects.insPmlist("c-1", "打印机合同", "实施中", "m1", "甲").rowsnum);
             Ok(projects.insPmlist("c-2", "复印纸合同", "实施中", "m1", "甲"));
             Assert.Equal(1, projects.updatecontract("c-2", "完成").rowsnum);
             Assert.Equal(new[] { "c-2" }, Col(projects.selectPmlist_state("m1", "完成"), "conid"));

@@ -38,7 +38,7 @@ namespace CG.DAL_SQL
                 try
                 {
                     if (conn.State == ConnectionState.Closed) { conn.Open(); }
-                    trinfo.rowscount = cmd.ExecuteNonQuery();     //返回行数
+                    trinfo.rowsnum = cmd.ExecuteNonQuery();     //返回行数
                 }
                 catch (Exception ex)
                 {
