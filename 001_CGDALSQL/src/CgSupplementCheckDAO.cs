@@ -46,10 +46,10 @@ namespace CG.DAL_SQL
                    ,[checktime])VALUES (@iouid,@checker,@checkername,@rank,@checkdecided,@checknote,@checktime)";
                 comm.Parameters.AddWithValue("@iouid", Iouid);
                 comm.Parameters.AddWithValue("@checker", Checker);                
-                comm.Parameters.AddWithValue("@checkername", Checkername);
+                comm.Parameters.AddWithValue("@checkername", Checkername ?? "");
                 comm.Parameters.AddWithValue("@rank", Rank);
                 comm.Parameters.AddWithValue("@checkdecided", Checkdecided);
-                comm.Parameters.AddWithValue("@checknote", Checknote);
+                comm.Parameters.AddWithValue("@checknote", Checknote ?? "");
                 // The check time is taken from the web server's local clock, not the database's.
                 // The date-range query compares against these values.
                 comm.Parameters.AddWithValue("@checktime", DateTime.Now);

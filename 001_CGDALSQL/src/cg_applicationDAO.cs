@@ -320,10 +320,10 @@ namespace CG.DAL_SQL
             SqlDataAdapter sda = new SqlDataAdapter();
             DataSet ds = new DataSet();
             SqlCommand sc = sqlcon.CreateCommand();
-            // Both date bounds are strict, so rows stamped exactly at datestar or dateend are
-            // excluded. For example, 2020-01-01 00:00 to 2021-01-01 00:00 misses anything saved at
-            // exactly midnight on January 1. Rows come newest first.
-            sc.CommandText = "select * from cg_application where staffid =@staffid AND applicationdate>@datestar AND applicationdate<@dateend order by applicationdate desc";
+            // The range includes datestar and excludes dateend, as in the other date range
+            // queries, so 2020-01-01 00:00 to 2021-01-01 00:00 covers exactly the year 2020.
+            // Rows come newest first.
+            sc.CommandText = "select * from cg_application where staffid =@staffid AND applicationdate>=@datestar AND applicationdate<@dateend order by applicationdate desc";
             sc.Parameters.AddWithValue("@staffid", staffid);
             sc.Parameters.AddWithValue("@datestar", datestar);
             sc.Parameters.AddWithValue("@dateend", dateend);
