@@ -22,8 +22,8 @@ namespace CG.DAL_SQL
         /// </summary>
         public string getCgid()
         {
-            // Returned when the table is empty or the query fails, so callers cannot tell this
-            // placeholder from a stored number.
+            // Returned when the table is empty; a failed query throws instead, so the placeholder
+            // never stands in for a number that could not be read.
             string strCgid = @"cg-0000-00-00-0000"; ;
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
@@ -38,9 +38,10 @@ namespace CG.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    // The error is logged and then dropped. The caller still receives the
-                    // placeholder value.
+                    // The error is logged and passed on, so the caller does not issue the
+                    // placeholder as a number.
                     exlog.insexception("cg_systemtDAO.cs getCgid", ex.Message);
+                    throw;
                 }
             }
             return strCgid;
@@ -66,6 +67,7 @@ namespace CG.DAL_SQL
                 catch (Exception ex)
                 {
                     exlog.insexception("cg_systemtDAO.cs ins", ex.Message);
+                    throw;
                 }
             }
         }
@@ -92,6 +94,7 @@ namespace CG.DAL_SQL
                 catch (Exception ex)
                 {
                     exlog.insexception("cg_systemtDAO.cs updat", ex.Message);
+                    throw;
                 }
             }
         }
