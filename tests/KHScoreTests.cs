@@ -155,5 +155,23 @@ namespace Tests
             // 004, peers only: 90 80 80 70, weighted 78.
             Assert.Equal(new object[] { 78.0, "良好", 90.0 }, new[] { Final("004")["考核得分"], Final("004")["考核等第"], Final("004")["工作态度"] });
         }
+
+        [Fact]
+        public void A_score_below_every_level_gets_no_grade_rather_than_an_earlier_one()
+        {
+            Assert.Equal(1, new KH_Level().delevel("不合格").rowsnum);
+            Assert.Equal(1, evaluation.updateevaluation(Import(new[] { "001", "张三", "办公室", "10", "", "10", "10", "10", "10" }), "202401", "办公室").dsrowscount);
+            foreach (string staff in new[] { "001", "002" })
+            {
+                evaluation.Addlevaluation(Columns, new double[] { 5, 5, 5, 5 }, staff, "202401", "101", "0", "");
+            }
+            evaluation.Addlevaluation(Columns, new double[] { 2, 2, 2, 2 }, "004", "202401", "101", "0", "");
+            Assert.Null(evaluation.lockevaluationdate(202401, "锁").strException);
+            // 001: peers 100 (优秀), blended with the department's 10s = 55; 002: 100; 004: 40.
+            Assert.Equal("优秀", Final("001", "2")["考核等第"]);
+            Assert.Equal(new object[] { 55.0, "" }, new[] { Final("001")["考核得分"], Final("001")["考核等第"] });
+            Assert.Equal("优秀", Final("002")["考核等第"]);
+            Assert.Equal(new object[] { 40.0, "" }, new[] { Final("004")["考核得分"], Final("004")["考核等第"] });
+        }
     }
 }

@@ -411,13 +411,13 @@ namespace KH.BLL
 
                                 double d7 = (double)d6 / (double)d5;
                                 strSum = Math.Round(d7, 2).ToString();
+                                strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     // The first level whose levelnum is at or below the score is
                                     // taken, so the outcome depends on the order selectlevel
-                                    // returns. If no row matches, strLevel keeps its earlier
-                                    // value.
+                                    // returns. If no row matches, strLevel stays empty.
                                     for (int p = 0; p < dsinfo.ds.Tables[0].Rows.Count; p++)
                                     {
                                         if (d7 >= Convert.ToInt32(dsinfo.ds.Tables[0].Rows[p]["levelnum"].ToString().Trim()))
@@ -449,6 +449,7 @@ namespace KH.BLL
                                 }
                                 d7 = (double)d6 / (double)d5;
                                 strSum = Math.Round(d7, 2).ToString();
+                                strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
@@ -503,6 +504,7 @@ namespace KH.BLL
 
                                 double d7 = (double)d6 / (double)d5;
                                 strSum = Math.Round(d7, 2).ToString();
+                                strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
