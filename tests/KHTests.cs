@@ -56,6 +56,7 @@ namespace Tests
             DataTable view = new KH_ProjectB().selectFieldList_view("办公室").ds.Tables[0];
             Assert.Equal(new[] { "工作态度", "任务完成", "出勤", "工作实绩" }, Column(view, "字段名称"));
             Assert.Equal(new[] { "1", "5", "1", "3" }, Column(view, "权重"));
+            Assert.Equal("查询字段列表异常。", new KH_ProjectB().selectFieldList_view("人事处").strException);
             Assert.All(new[] { "A1", "A2", "A3", "A4" }, c => Assert.Equal(1, new ls_publicclass().selectproject("kh_evaluation", c).columnscount));
             Assert.Equal(new[] { "优秀", "良好", "合格", "不合格" }, Column(new KH_Level().selectlevel().ds.Tables[0], "levelname"));
             Assert.Equal(System.DateTime.Now.AddMonths(-1).ToString("yyyyMM"), new KH_Evaluation().selectevaluationdate().ds.Tables[0].Rows[0]["evaluationdate"].ToString());

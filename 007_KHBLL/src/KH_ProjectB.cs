@@ -320,9 +320,12 @@ namespace KH.BLL
         public LS.Model.datasetinfo selectFieldList_view(string strDepartment)
         {
             dsinfo = projectB_DAO.selectFieldList_view(strDepartment);
+            if (dsinfo.strException != null)
+            {
+                return dsinfo;
+            }
             // The third column is renamed to "权重" for display. This assumes the query returns at
-            // least three columns, and it will throw if dsinfo carries an exception with no
-            // dataset.
+            // least three columns.
             dsinfo.ds.Tables[0].Columns[2].ColumnName = "权重";
             return dsinfo;
         }
