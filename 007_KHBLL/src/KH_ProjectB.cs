@@ -30,6 +30,7 @@ namespace KH.BLL
         {
             // Pass 1 adds a column for each department missing from table B. Pass 2 drops columns
             // whose department is gone. Both compare the first column of each table as text.
+            trinfo = new LS.Model.transitinfo();
             dsinfo = departmentDAO.selectdepartment();
             if (dsinfo.strException != null)
             {
@@ -107,8 +108,6 @@ namespace KH.BLL
 
 
 
-            // If nothing was added or dropped, this returns whatever trinfo the field already
-            // held, possibly from an earlier call.
             return trinfo;
         }
 
@@ -121,6 +120,7 @@ namespace KH.BLL
         {
             // Compares the evaluation table's columns with the "列名" values in the item list. A
             // column with no matching item is dropped from kh_evaluation.
+            trinfo = new LS.Model.transitinfo();
             dsinfo = publicclassDAO.selectIsnullfield("kh_evaluation");
             if (dsinfo.strException != null)
             {
@@ -167,6 +167,7 @@ namespace KH.BLL
         /// </summary>
         public LS.Model.transitinfo UpdateProjectB_FieldAdd()
         {
+            trinfo = new LS.Model.transitinfo();
             dsinfo = publicclassDAO.selectIsnullfield("kh_evaluation");
             if (dsinfo.strException != null)
             {
@@ -241,13 +242,13 @@ namespace KH.BLL
         /// </summary>
         public LS.Model.transitinfo upField()
         {
+            trinfo = new LS.Model.transitinfo();
             dsinfo = projectB_DAO.selectFieldid();
             if (dsinfo.strException != null)
             {
                 trinfo.strException = dsinfo.strException;
                 return trinfo;
             }
-            // When no rows come back, the loop is skipped and trinfo keeps its previous value.
             if (dsinfo.ds.Tables[0].Rows.Count > 0)
             {
                 for (int i = 0; i < dsinfo.ds.Tables[0].Rows.Count; i++)

@@ -134,6 +134,7 @@ namespace KH.BLL
         public LS.Model.transitinfo distinctdepartlist(string strEvaluationdate)
         {
 
+            trinfo = new LS.Model.transitinfo();
             dsinfo = evaluationDAO.selectEvaluation(strEvaluationdate);
             if (dsinfo.strException != null)
             {
