@@ -384,13 +384,13 @@ namespace KH.DAL_SQL
                         con.Open();
                     }
 
-                    // On failure the error is only logged. rowsnum stays at its default and
-                    // strException stays unset, so callers should judge success by rowsnum.
                     trinfo.rowsnum = comm.ExecuteNonQuery();
                 }
                 catch (Exception exstatus)
                 {
                     exlog.insexception("kh_evaluationDAO.cs Addevaluation", exstatus.Message);
+                    trinfo.strException = "添加考核记录异常。";
+                    return trinfo;
                 }
                 return trinfo;
             }
@@ -432,13 +432,13 @@ namespace KH.DAL_SQL
                         con.Open();
                     }
 
-                    // As in Addevaluation, a failure leaves rowsnum at its default and sets no
-                    // strException.
                     trinfo.rowsnum = comm.ExecuteNonQuery();
                 }
                 catch (Exception exstatus)
                 {
                     exlog.insexception("kh_evaluationDAO.cs Updateevaluation", exstatus.Message);
+                    trinfo.strException = "修改考核记录异常。";
+                    return trinfo;
                 }
                 return trinfo;
             }
