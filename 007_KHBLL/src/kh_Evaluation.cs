@@ -411,7 +411,7 @@ namespace KH.BLL
                                 }
 
                                 double d7 = (double)d6 / (double)d5;
-                                strSum = Math.Round(d7, 2).ToString();
+                                strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
@@ -449,7 +449,7 @@ namespace KH.BLL
                                     d6 = d6 + (db[m] * Convert.ToInt32(fielddt.Rows[m][dt.Rows[i]["department"].ToString()].ToString().Trim()));
                                 }
                                 d7 = (double)d6 / (double)d5;
-                                strSum = Math.Round(d7, 2).ToString();
+                                strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
@@ -504,7 +504,7 @@ namespace KH.BLL
                                 }
 
                                 double d7 = (double)d6 / (double)d5;
-                                strSum = Math.Round(d7, 2).ToString();
+                                strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)

@@ -363,9 +363,9 @@ namespace KH.DAL_SQL
                 strSql_value.Append("'未锁',@zhengjian,@staffname,@department,@date,@leveler,@sum,@level");
                 for (int index = 0; index < arrDetail.Count(); index++)
                 {
-                    // Scores are written as literals using double.ToString under the current
+                    // Scores are written as literals using double.ToString under the invariant
                     // culture, not as parameters.
-                    strSql_value.Append("," + arrDetail[index].ToString());
+                    strSql_value.Append("," + arrDetail[index].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 SqlCommand comm = con.CreateCommand();
@@ -417,7 +417,7 @@ namespace KH.DAL_SQL
                 {
                     // Each score is written as a quoted string literal and converted by SQL Server
                     // to the column's type.
-                    strSql_code.Append("," + QuoteName(arrProject[index]) + "='" + arrDetail[index].ToString() + "'");
+                    strSql_code.Append("," + QuoteName(arrProject[index]) + "='" + arrDetail[index].ToString(System.Globalization.CultureInfo.InvariantCulture) + "'");
                 }
 
                 SqlCommand comm = con.CreateCommand();
