@@ -134,6 +134,7 @@ namespace KH.BLL
         public LS.Model.transitinfo distinctdepartlist(string strEvaluationdate)
         {
 
+            trinfo = new LS.Model.transitinfo();
             dsinfo = evaluationDAO.selectEvaluation(strEvaluationdate);
             if (dsinfo.strException != null)
             {
@@ -410,14 +411,14 @@ namespace KH.BLL
                                 }
 
                                 double d7 = (double)d6 / (double)d5;
-                                strSum = Math.Round(d7, 2).ToString();
+                                strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     // The first level whose levelnum is at or below the score is
                                     // taken, so the outcome depends on the order selectlevel
-                                    // returns. If no row matches, strLevel keeps its earlier
-                                    // value.
+                                    // returns. If no row matches, strLevel stays empty.
                                     for (int p = 0; p < dsinfo.ds.Tables[0].Rows.Count; p++)
                                     {
                                         if (d7 >= Convert.ToInt32(dsinfo.ds.Tables[0].Rows[p]["levelnum"].ToString().Trim()))
@@ -448,7 +449,8 @@ namespace KH.BLL
                                     d6 = d6 + (db[m] * Convert.ToInt32(fielddt.Rows[m][dt.Rows[i]["department"].ToString()].ToString().Trim()));
                                 }
                                 d7 = (double)d6 / (double)d5;
-                                strSum = Math.Round(d7, 2).ToString();
+                                strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
@@ -502,7 +504,8 @@ namespace KH.BLL
                                 }
 
                                 double d7 = (double)d6 / (double)d5;
-                                strSum = Math.Round(d7, 2).ToString();
+                                strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
