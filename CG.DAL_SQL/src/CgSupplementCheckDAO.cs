@@ -224,7 +224,7 @@ namespace CG.DAL_SQL
         {
             string strStaffFilter = "";
             // The check is only against the empty string. A null strStaffid therefore still adds
-            // the teacherid filter, and line 205 binds it as "", so it matches only rows whose
+            // the teacherid filter, and below it is bound as "", so it matches only rows whose
             // teacherid is empty. Passing "" drops the staff filter altogether.
             if (strStaffid != "")
             {
