@@ -572,11 +572,11 @@ namespace GZ.BLL
             int nMonth;
             try
             {
-                DateTime dts = Convert.ToDateTime(strDateEnd);
-                DateTime dte = Convert.ToDateTime(strDateStar);
-                // dts holds the end date and dte the start date. For example, 2023-11-01 to
-                // 2024-01-31 gives (1)*12 + 1 - 11 + 1 = 3 months. Only months count, not days.
-                nMonth = (dts.Year - dte.Year) * 12 + dts.Month - dte.Month + 1;
+                DateTime dte = Convert.ToDateTime(strDateEnd);
+                DateTime dts = Convert.ToDateTime(strDateStar);
+                // For example, 2023-11-01 to 2024-01-31 gives (1)*12 + 1 - 11 + 1 = 3 months.
+                // Only months count, not days.
+                nMonth = (dte.Year - dts.Year) * 12 + dte.Month - dts.Month + 1;
             }
             catch (Exception ex)
             {
