@@ -192,7 +192,7 @@ namespace DC.DAL_SQL
                 da.SelectCommand.Parameters.AddWithValue("@state", (object)strState ?? DBNull.Value);
                 // A null year becomes an empty string, so the pattern is just "%" and every row of
                 // that state matches.
-                da.SelectCommand.Parameters.AddWithValue("@year", (object)strYear ?? string.Empty);
+                da.SelectCommand.Parameters.AddWithValue("@year", strYear ?? string.Empty);
                 DataSet tables = new DataSet();
                 try
                 {
@@ -221,7 +221,7 @@ namespace DC.DAL_SQL
                 SqlDataAdapter da = new SqlDataAdapter("select * from dc_Title where id=@id", conn);
                 // A null id becomes an empty string; against a numeric id column that conversion
                 // may fail and be reported through strException.
-                da.SelectCommand.Parameters.AddWithValue("@id", (object)strId ?? string.Empty);
+                da.SelectCommand.Parameters.AddWithValue("@id", strId ?? string.Empty);
                 DataSet tables = new DataSet();
                 try
                 {
@@ -249,7 +249,7 @@ namespace DC.DAL_SQL
                 // Same year prefix match as selectTitle01 but without a state filter; a null year
                 // returns all surveys, newest id first.
                 SqlDataAdapter da = new SqlDataAdapter("select * from dc_title where CONVERT (varchar,datestart,21) like @year + '%' order by id desc", conn);
-                da.SelectCommand.Parameters.AddWithValue("@year", (object)strYear ?? string.Empty);
+                da.SelectCommand.Parameters.AddWithValue("@year", strYear ?? string.Empty);
                 DataSet tables = new DataSet();
                 try
                 {
