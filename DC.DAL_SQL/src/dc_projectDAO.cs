@@ -14,8 +14,8 @@ namespace DC.DAL_SQL
     public class dc_projectDAO
     {
         /// <summary>
-        /// Every DAO here decrypts the "lsstring" connection string with this helper for each call,
-        /// so the config entry must hold the encrypted form, not plain text.
+        /// Every DAO here passes the "lsstring" connection string through this helper's
+        /// Decryplssting for each call, so the config entry must hold the form that method expects.
         /// </summary>
         ls_configstring configstringDAO = new ls_configstring();
         /// <summary>
