@@ -410,7 +410,7 @@ namespace KH.BLL
 
                                 }
 
-                                double d7 = (double)d6 / (double)d5;
+                                double d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
@@ -438,7 +438,7 @@ namespace KH.BLL
                                     // Blends with ratio r: db = db * (1 - r/100) + level1 * r/100.
                                     // With r = 50, a value of 90 and a level "1" score of 80, the
                                     // result is 85.
-                                    db[m] = db[m] * (double)(1 - Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100.0) + Convert.ToDouble(dt2.Rows[0][arr[m]].ToString()) * (double)Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100;
+                                    db[m] = db[m] * (1 - Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100.0) + Convert.ToDouble(dt2.Rows[0][arr[m]].ToString()) * Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100;
                                 }
 
                                 d5 = 0;
@@ -448,7 +448,7 @@ namespace KH.BLL
                                     d5 = d5 + Convert.ToInt32(fielddt.Rows[m][dt.Rows[i]["department"].ToString()].ToString().Trim());
                                     d6 = d6 + (db[m] * Convert.ToInt32(fielddt.Rows[m][dt.Rows[i]["department"].ToString()].ToString().Trim()));
                                 }
-                                d7 = (double)d6 / (double)d5;
+                                d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
@@ -503,7 +503,7 @@ namespace KH.BLL
 
                                 }
 
-                                double d7 = (double)d6 / (double)d5;
+                                double d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
                                 dsinfo = levelBLL.selectlevel();
