@@ -20,7 +20,7 @@ namespace KH.BLL
         LS.Model.datasetinfo dsinfo = new LS.Model.datasetinfo();
         LS.Model.transitinfo trinfo = new LS.Model.transitinfo();
 
-        KH.DAL_SQL.kh_levelDAO levelBLL = new KH.DAL_SQL.kh_levelDAO();
+        KH.DAL_SQL.kh_levelDAO levelDAO = new KH.DAL_SQL.kh_levelDAO();
 
         /// <summary>
         /// Counts the matching rows first so the paging helper can work out the start offset, then
@@ -413,7 +413,7 @@ namespace KH.BLL
                                 double d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
-                                dsinfo = levelBLL.selectlevel();
+                                dsinfo = levelDAO.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     // The first level whose levelnum is at or below the score is
@@ -451,7 +451,7 @@ namespace KH.BLL
                                 d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
-                                dsinfo = levelBLL.selectlevel();
+                                dsinfo = levelDAO.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     for (int p = 0; p < dsinfo.ds.Tables[0].Rows.Count; p++)
@@ -506,7 +506,7 @@ namespace KH.BLL
                                 double d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
-                                dsinfo = levelBLL.selectlevel();
+                                dsinfo = levelDAO.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     for (int p = 0; p < dsinfo.ds.Tables[0].Rows.Count; p++)
