@@ -152,7 +152,7 @@ namespace KH.BLL
             DataTable dt2 = dsinfo.ds.Tables[0];//机构表中机构
             dsinfo.ds.Tables.Clear();
 
-            StringBuilder strstaff = new StringBuilder();
+            StringBuilder strdepartlist = new StringBuilder();
             int n = 0;
             for (int i = 0; i < dt2.Rows.Count; i++)
             {
@@ -172,17 +172,17 @@ namespace KH.BLL
                 {
                     // Names are joined with the Chinese enumeration comma. The trailing comma is
                     // trimmed when the message is built.
-                    strstaff.Append(dt2.Rows[i][0].ToString().Trim() + "、");
+                    strdepartlist.Append(dt2.Rows[i][0].ToString().Trim() + "、");
                 }
             }
 
-            if (strstaff.Length == 0)
+            if (strdepartlist.Length == 0)
             {
                 trinfo.strFail = strEvaluationdate + "周期，所有机构都已经提交数据。";
             }
             else
             {
-                trinfo.strFail = strEvaluationdate + "周期，未提交数据的机构有：" + strstaff.ToString().TrimEnd('、') + "。";
+                trinfo.strFail = strEvaluationdate + "周期，未提交数据的机构有：" + strdepartlist.ToString().TrimEnd('、') + "。";
             }
             return trinfo;
         }
