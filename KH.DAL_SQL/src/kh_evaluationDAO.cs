@@ -31,7 +31,7 @@ namespace KH.DAL_SQL
         {
             // A null value is sent as '' rather than DBNull, so a null argument matches
             // empty-string columns and never NULL ones.
-            comm.Parameters.AddWithValue(strName, (object)strValue ?? string.Empty);
+            comm.Parameters.AddWithValue(strName, strValue ?? string.Empty);
         }
 
         /// <summary>
