@@ -20,7 +20,7 @@ namespace KH.BLL
         LS.Model.datasetinfo dsinfo = new LS.Model.datasetinfo();
         LS.Model.transitinfo trinfo = new LS.Model.transitinfo();
 
-        KH.DAL_SQL.kh_levelDAO levelBLL = new KH.DAL_SQL.kh_levelDAO();
+        KH.DAL_SQL.kh_levelDAO levelDAO = new KH.DAL_SQL.kh_levelDAO();
 
         /// <summary>
         /// Counts the matching rows first so the paging helper can work out the start offset, then
@@ -152,7 +152,7 @@ namespace KH.BLL
             DataTable dt2 = dsinfo.ds.Tables[0];//机构表中机构
             dsinfo.ds.Tables.Clear();
 
-            StringBuilder strstaff = new StringBuilder();
+            StringBuilder strdepartlist = new StringBuilder();
             int n = 0;
             for (int i = 0; i < dt2.Rows.Count; i++)
             {
@@ -172,17 +172,17 @@ namespace KH.BLL
                 {
                     // Names are joined with the Chinese enumeration comma. The trailing comma is
                     // trimmed when the message is built.
-                    strstaff.Append(dt2.Rows[i][0].ToString().Trim() + "、");
+                    strdepartlist.Append(dt2.Rows[i][0].ToString().Trim() + "、");
                 }
             }
 
-            if (strstaff.Length == 0)
+            if (strdepartlist.Length == 0)
             {
                 trinfo.strFail = strEvaluationdate + "周期，所有机构都已经提交数据。";
             }
             else
             {
-                trinfo.strFail = strEvaluationdate + "周期，未提交数据的机构有：" + strstaff.ToString().TrimEnd('、') + "。";
+                trinfo.strFail = strEvaluationdate + "周期，未提交数据的机构有：" + strdepartlist.ToString().TrimEnd('、') + "。";
             }
             return trinfo;
         }
@@ -410,10 +410,10 @@ namespace KH.BLL
 
                                 }
 
-                                double d7 = (double)d6 / (double)d5;
+                                double d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
-                                dsinfo = levelBLL.selectlevel();
+                                dsinfo = levelDAO.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     // The first level whose levelnum is at or below the score is
@@ -438,7 +438,7 @@ namespace KH.BLL
                                     // Blends with ratio r: db = db * (1 - r/100) + level1 * r/100.
                                     // With r = 50, a value of 90 and a level "1" score of 80, the
                                     // result is 85.
-                                    db[m] = db[m] * (double)(1 - Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100.0) + Convert.ToDouble(dt2.Rows[0][arr[m]].ToString()) * (double)Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100;
+                                    db[m] = db[m] * (1 - Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100.0) + Convert.ToDouble(dt2.Rows[0][arr[m]].ToString()) * Convert.ToInt32(dt0.Rows[0]["departmentratio"].ToString()) / 100;
                                 }
 
                                 d5 = 0;
@@ -448,10 +448,10 @@ namespace KH.BLL
                                     d5 = d5 + Convert.ToInt32(fielddt.Rows[m][dt.Rows[i]["department"].ToString()].ToString().Trim());
                                     d6 = d6 + (db[m] * Convert.ToInt32(fielddt.Rows[m][dt.Rows[i]["department"].ToString()].ToString().Trim()));
                                 }
-                                d7 = (double)d6 / (double)d5;
+                                d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
-                                dsinfo = levelBLL.selectlevel();
+                                dsinfo = levelDAO.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     for (int p = 0; p < dsinfo.ds.Tables[0].Rows.Count; p++)
@@ -503,10 +503,10 @@ namespace KH.BLL
 
                                 }
 
-                                double d7 = (double)d6 / (double)d5;
+                                double d7 = d6 / d5;
                                 strSum = Math.Round(d7, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 strLevel = "";
-                                dsinfo = levelBLL.selectlevel();
+                                dsinfo = levelDAO.selectlevel();
                                 if (dsinfo.ds.Tables[0].Rows.Count > 0)
                                 {
                                     for (int p = 0; p < dsinfo.ds.Tables[0].Rows.Count; p++)
