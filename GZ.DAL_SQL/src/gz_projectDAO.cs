@@ -83,12 +83,12 @@ namespace GZ.DAL_SQL
                 
                 // The index name is built from the raw name and only then quoted, so the "ix_"
                 // prefix ends up inside the brackets, e.g. "pay1" gives "[ix_pay1]".
-                string strtablename = "ix_" + strTableName;
+                string strIndexName = "ix_" + strTableName;
      
                 SqlCommand cmda = cn.CreateCommand();
                 // The clustered index is on the staff-number column, which the CREATE TABLE above
                 // declares not null.
-                cmda.CommandText = "CREATE CLUSTERED INDEX " + QuoteIdentifier(strtablename) + " ON " + QuoteIdentifier(strTableName) + " ([人员编号]) ";
+                cmda.CommandText = "CREATE CLUSTERED INDEX " + QuoteIdentifier(strIndexName) + " ON " + QuoteIdentifier(strTableName) + " ([人员编号]) ";
 
                 // Both statements share one open connection with no transaction. If the index
                 // fails after the table is created, the table stays and only the error message is
