@@ -601,8 +601,7 @@ namespace GZ.DAL_SQL
                 ///上传之前进行项目是否一致判断
                 for (int ik = 0; ik < ds.Tables[0].Columns.Count; ik++)
                 {
-                    string strXuhao = ds.Tables[0].Columns[ik].ColumnName;
-                    switch (strXuhao)
+                    switch (ds.Tables[0].Columns[ik].ColumnName)
                     {
                         case "人员编号":
                             sbColumn.Append(",[人员编号]");
