@@ -592,7 +592,7 @@ namespace GZ.DAL_SQL
                     return dsinfoP;
                 }
                 ///列名不一致不上传
-                if (ds.Tables[0].Columns.Count != dsinfoP.ds.Tables[0].Rows.Count + 4)
+                if (ds.Tables[0].Columns.Count != dsinfoP.ds.Tables[0].Rows.Count + arrColumns.Length)
                 {
                     dsinfo.strException = "EXCEL表或系统设置项目有误。";
                     return dsinfo;
