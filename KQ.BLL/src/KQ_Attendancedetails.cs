@@ -188,7 +188,7 @@ namespace KQ.BLL
                 if (dsinfo.ds.Tables[0].Rows[0]["netatt"].ToString() == "T")
                 {
                     //防止未放假 ，有人假日上班
-                    string[] strException = dsinfo.ds.Tables[0].Rows[0]["rest"].ToString().Split(',');
+                    string[] strRest = dsinfo.ds.Tables[0].Rows[0]["rest"].ToString().Split(',');
                     string strkqiplist = dsinfo.ds.Tables[0].Rows[0]["ip"].ToString();
                     //删除同期的考勤别表
                     trinfo = attendancedetailsDAO.delData(Convert.ToDateTime(strUpdatetime), Convert.ToDateTime(strLastDate));
@@ -329,7 +329,7 @@ namespace KQ.BLL
                                     // DayOfWeek.ToString(), so entries must be English day names
                                     // such as Saturday; any day whose name is not in the list is
                                     // treated as a workday.
-                                    if (!strException.Contains(DateTime.Parse(strUpdatetime).AddDays(d).DayOfWeek.ToString()))
+                                    if (!strRest.Contains(DateTime.Parse(strUpdatetime).AddDays(d).DayOfWeek.ToString()))
                                     {
                                         //新记录
                                         strattresult = "自动计算";
