@@ -428,18 +428,18 @@ namespace KQ.BLL
                 // Both strings are also parsed as DateTime here. A value such as "2024-13-01" that
                 // passes the integer parse still fails here and reaches the date-format error
                 // below.
-                DateTime dstarTime = Convert.ToDateTime(strDateEnd);
-                DateTime dendTime = Convert.ToDateTime(strDateStar);
-                int nstarYear = dstarTime.Year;
+                DateTime dendTime = Convert.ToDateTime(strDateEnd);
+                DateTime dstarTime = Convert.ToDateTime(strDateStar);
                 int nendYear = dendTime.Year;
-                int nstarMonth = dstarTime.Month;
+                int nstarYear = dstarTime.Year;
                 int nendMonth = dendTime.Month;
+                int nstarMonth = dstarTime.Month;
 
                 // Months spanned, inclusive of both ends, computed from the year and month of each
                 // date. Example: start 2023-11-05 and end 2024-02-10 give (2024 - 2023) * 12 + (2
                 // - 11) + 1 = 4. The day of month is ignored, so any two dates in the same month
-                // give 1. The variable named dstarTime actually holds the end date.
-                nnum = (nstarYear - nendYear) * 12 + (nstarMonth - nendMonth) + 1;
+                // give 1.
+                nnum = (nendYear - nstarYear) * 12 + (nendMonth - nstarMonth) + 1;
             }
             catch (Exception ex)
             {
