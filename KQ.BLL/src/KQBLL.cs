@@ -158,7 +158,6 @@ namespace KQ.BLL
                 if (ds.Tables[0].Columns.Count > 7)
                 {
                     LS.Model.datasetinfo dsinfo_sum = attendancelistDAO.selectattendancesum(strStaff, nstarTime, nendTime);
-                    string strStaffid = dsinfo_sum.ds.Tables[0].Rows[0][0].ToString();
                     DataSet ds_sum = dsinfo_sum.ds;
                     DataRow dr_sum = ds.Tables[0].NewRow();
                     dr_sum[1] = "合计";
@@ -284,8 +283,6 @@ namespace KQ.BLL
                 if (ds.Tables[0].Columns.Count > 7)
                 {
                     LS.Model.datasetinfo ds_sumDetail = attendancelistDAO.selectattendancesum(strStaff, strDepartment, nstarTime, nendTime);
-                    int n_num = ds_sumDetail.ds.Tables[0].Rows.Count;
-                    string strStaffid = ds_sumDetail.ds.Tables[0].Rows[0][0].ToString();
                     DataSet ds_sum = ds_sumDetail.ds;
                     DataRow dr_sum = ds.Tables[0].NewRow();
                     dr_sum[1] = "合计";
